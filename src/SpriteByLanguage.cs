@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SpriteByLanguage : MonoBehaviour 
+{
+	public Sprite[] Sprites;
+	// Use this for initialization
+	void Start () 
+	{
+		
+	}
+}

@@ -1,0 +1,19 @@
+namespace Velvetra.Device.Engine.Services
+{
+    using System;
+
+    /// <summary>
+    /// Result of a pre-authorization token request; every field stays at its default on a network
+    /// error.
+    /// </summary>
+    public class PreAuthTokenArgs: EventArgs
+    {
+        #region Properties
+        public IdReturnCode IdReturnCode { get; set; }
+        public string Message { get; set; }
+        public string ULR { get; set; }
+        public string Services { get; set; }
+        public string PreAuthToken { get; set; }
+        #endregion Properties
+    }
+}

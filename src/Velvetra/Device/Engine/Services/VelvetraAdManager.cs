@@ -1,0 +1,239 @@
+namespace Velvetra.Device.Engine.Services
+{
+    using System;
+    using System.Collections.Generic;
+
+    using UnityEngine;
+
+    using Velvetra.Device.Engine.Network;
+    using Velvetra.Device.Engine.Serialization;
+
+    /// <summary>
+    /// Requests ads from the service and reports the parsed result through OnGetAdCompleted or
+    /// OnGetAdError.
+    /// </summary>
+    public class VelvetraADManager
+    {
+        #region PrivateMembers
+        private INetworkManager _networkManager;
+        private ISerializationManager _serializationManager;
+        private int _version;
+        #endregion PrivateMembers
+
+        #region Events
+        public event GetAdCompleted OnGetAdCompleted
+        {
+            add { _getAdCompleted += value; }
+            remove { _getAdCompleted -= value; }
+        }
+        public event GetAdError OnGetAdError
+        {
+            add { _getAdError += value; }
+            remove { _getAdError -= value; }
+        }
+        #endregion Events
+
+        #region Delegates
+        public delegate void GetAdCompleted(object sender, RetrieveAdArgs e); 
+        public delegate void GetAdError(object sender, RetrieveAdArgs e);
+        #endregion Delagates
+
+        #region PrivateFields
+        private GetAdCompleted _getAdCompleted;
+        private GetAdError _getAdError;
+        private string _lastUrl;
+        /// <summary>
+        /// Only one index is stored, so a newer request overwrites it before an older reply is
+        /// reported.
+        /// </summary>
+        private int _adIndex;
+        #endregion PrivateFields
+
+        #region Constructor
+        public VelvetraADManager(int velvetraServicesVersion, INetworkManager networkManager, ISerializationManager serializationManager)
+        {
+            // The version fills the "{0}" placeholder of the ad URI.
+            _networkManager = networkManager; _serializationManager = serializationManager; _version = velvetraServicesVersion;
+        }
+        #endregion Constructor
+
+        #region MethodsPublic
+        /// <summary>
+        /// Sends one ad request through the network manager given at construction.
+        /// </summary>
+        public void GetAdAsync(RetrieveAdRequest request)
+        {
+            _adIndex = request.AdIndex;
+            _networkManager.OnGetStringCompleted += new GetStringCompleted(_networkManager_OnGetStringCompleted);
+            _networkManager.OnGetStringError += new GetStringError(_networkManager_OnGetStringError);
+
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+
+            parameters.Add("productKey", request.ProductKey);
+            parameters.Add("velvetraIdKey", request.VelvetraIDKey);
+            parameters.Add("adIndex", request.AdIndex.ToString());
+            parameters.Add("deviceTypeCode", request.DeviceTypeCode.ToString());
+            parameters.Add("deviceString", request.DeviceString);
+            parameters.Add("deviceWidth", request.DeviceWidth.ToString());
+            parameters.Add("deviceHeight", request.DeviceHeight.ToString());
+            // Coordinates come from the request's GeolocationPosition and are formatted with the
+            // current culture.
+            parameters.Add("latitude", request.GeolocationPosition.Latitude.ToString());
+            parameters.Add("longitude", request.GeolocationPosition.Longitude.ToString());
+            parameters.Add("clientVersion", request.ClientVersion);
+
+            // The URL is stored so the reply handler can tell this reply apart from other traffic
+            // on the same network manager.
+            _lastUrl = Constants.URI_AD_RETRIEVE.Replace("{0}", _version.ToString());
+
+            _networkManager.GetStringAsync(_lastUrl, "POST", parameters);
+        }
+
+        /// <summary>
+        /// Same request as the overload above, sent through the given network manager; it is also
+        /// the one that gets the handlers attached here.
+        /// </summary>
+        public void GetAdAsync(RetrieveAdRequest request, INetworkManager networkManager)
+        {
+            _adIndex = request.AdIndex;
+            networkManager.OnGetStringCompleted += new GetStringCompleted(_networkManager_OnGetStringCompleted);
+            networkManager.OnGetStringError += new GetStringError(_networkManager_OnGetStringError);
+
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+
+            parameters.Add("productKey", request.ProductKey);
+            parameters.Add("velvetraIdKey", request.VelvetraIDKey);
+            parameters.Add("adIndex", request.AdIndex.ToString());
+            parameters.Add("deviceTypeCode", request.DeviceTypeCode.ToString());
+            parameters.Add("deviceString", request.DeviceString);
+            parameters.Add("deviceWidth", request.DeviceWidth.ToString());
+            parameters.Add("deviceHeight", request.DeviceHeight.ToString());
+            parameters.Add("latitude", request.GeolocationPosition.Latitude.ToString());
+            parameters.Add("longitude", request.GeolocationPosition.Longitude.ToString());
+            parameters.Add("clientVersion", request.ClientVersion);
+
+            _lastUrl = Constants.URI_AD_RETRIEVE.Replace("{0}", _version.ToString());
+            networkManager.GetStringAsync( _lastUrl, "POST", parameters);
+        }
+
+        #endregion MethodsPublic
+
+        #region ComponentEnvironment
+        /// <summary>
+        /// Only the error handler is detached here; the network error text is passed on as Message.
+        /// </summary>
+        private void _networkManager_OnGetStringError(object sender, GetStringArgs e)
+        {
+            _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
+            if (_getAdError != null)
+            {
+                _getAdError(this, new RetrieveAdArgs
+                {
+                    Message = e.Value
+                });
+            }
+        }
+
+        /// <summary>
+        /// The handlers are detached before the URL check, so a reply for another URL also ends the
+        /// wait.
+        /// </summary>
+        private void _networkManager_OnGetStringCompleted(object sender, GetStringArgs e)
+        {
+            _networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
+            _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
+
+            if (e.Url != _lastUrl)
+                return;
+
+            // Only replies that contain "AdReturn" are parsed; any other reply raises no event.
+            if (!string.IsNullOrEmpty(e.Value) && e.Value.Contains("AdReturn"))
+            {
+                _networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
+                _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
+
+                if (_getAdCompleted != null && !string.IsNullOrEmpty(e.Value))
+                {
+                    try
+                    {
+                        object deserializedValue = _serializationManager.JsonDeserialize(e.Value);
+
+                        Dictionary<string, object> rc = (Dictionary<string, object>)deserializedValue;
+
+                        // AdReturnCode
+                        int adReturnCode = Convert.ToInt32(rc["AdReturnCode"]);
+
+                        // Message
+                        string message = rc["Message"] == null ? string.Empty : rc["Message"].ToString();
+
+                        // A return code of 0 means an ad was returned, and only then are the ad
+                        // fields read.
+                        if (adReturnCode == 0)
+                        {
+                            // AdSource
+                            int adSource = Convert.ToInt32(rc["AdSource"]);
+
+                            // PubId
+                            string pubId = rc["PubId"] == null ? string.Empty : rc["PubId"].ToString();
+
+                            // ImageUrl
+                            string imageUrl = rc["ImageUrl"] == null ? string.Empty : rc["ImageUrl"].ToString();
+
+                            // AdTargetType
+                            int adTargetType = Convert.ToInt32(rc["AdTargetType"]);
+
+                            // TargetKey
+                            string targetKey = rc["TargetKey"] == null ? string.Empty : rc["TargetKey"].ToString();
+
+                            _getAdCompleted(this, new RetrieveAdArgs
+                            {
+                                AdIndex = _adIndex,
+                                AdReturnCode = adReturnCode,
+                                AdTargetType = adTargetType,
+                                AdSource = adSource,
+                                ImageUrl = imageUrl,
+                                Message = message,
+                                PubId = pubId,
+                                TargetKey = targetKey,
+                                JsonString = e.Value
+                            });
+                        }
+                        else
+                        {
+                            // A nonzero code is still reported through the completed event, with
+                            // empty ad fields and the service message.
+                            _getAdCompleted(this, new RetrieveAdArgs
+                            {   
+                                AdIndex = _adIndex,
+                                AdReturnCode = adReturnCode,
+                                AdTargetType = 0,
+                                AdSource = 0,
+                                ImageUrl = string.Empty,
+                                Message = message,
+                                PubId = string.Empty,
+                                TargetKey = string.Empty,
+                                JsonString = e.Value
+                            });
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        _getAdCompleted(this, new RetrieveAdArgs
+                        {   
+                            AdIndex = _adIndex,
+                            AdReturnCode = 0,
+                            AdTargetType = 0,
+                            AdSource = 0,
+                            ImageUrl = string.Empty,
+                            Message = ex.Message,
+                            PubId = string.Empty,
+                            TargetKey = string.Empty,
+                            JsonString = e.Value
+                        });
+                    }
+                }
+            }
+        }
+        #endregion ComponentEnvironment
+    }
+}
