@@ -49,9 +49,8 @@ public class BuyGemsManager : MonoBehaviour
         {
             Debug.Log("M****************************************************************************************************************************************************");
             PlayerPrefs.SetString("RemoveAds", "Done");
-            // The "C" currency format adds a symbol and separators, which int.Parse on the next
-            // use would not accept.
-            string value = string.Format("{0:C}", IAPSkus.GEMS_PRICE_EN[item]);
+            // The price in cents.
+            int value = (int)Math.Round(IAPSkus.GEMS_PRICE_EN[item] * 100);
             Player.LoadedData.BigGems += IAPSkus.GEMS_TIERS[item];
             Controller.Instance.SaveUserData(Player.LoadedData);
             Controller.RemoveAds();
@@ -61,7 +60,7 @@ public class BuyGemsManager : MonoBehaviour
             item.ToString(), 
             "consumable",
             IAPSkus.GEMS_TIERS[item],
-            int.Parse(value),
+            value,
             "Big Gems");
         });
     }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 
 public class CarShopManager : MonoBehaviour {
 	private Transform _pivoCarros;

@@ -11,7 +11,9 @@ public class GetAwayFromScreen : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        gameObject.AddComponent<DestroyComponentAfter>().Comp = this;
+        var after = gameObject.AddComponent<DestroyComponentAfter>();
+        after.Comp = this;
+        after.LifeTime = LifeTime;
 	}
 	
 	// Update is called once per frame

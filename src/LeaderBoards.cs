@@ -1,4 +1,4 @@
-using Velvetra.Device.Engine.ManagerHelper;
+using static Velvetra.Device.Engine.ManagerHelper;
 using Velvetra.Device.Engine.Services;
 using Velvetra.Game.CaveCoasterScore;
 using Velvetra.Game.Engine.Unity.Plugin;

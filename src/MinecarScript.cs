@@ -499,7 +499,7 @@ public class MinecarScript : BaseMono {
 
     System.Collections.IEnumerator HandleDiamontBag(Collider2D col)
     {
-        SoundManager.AddSound("Sounds/sfx_gema_grande", this.gameObject);
+        SoundManager.AddSound("Sounds/sfx_gema_grande", this.gameObject, false, 1f);
 
         GameManager.Instance.AddBigGem();        
         col.gameObject.SetActive(false);

@@ -5,7 +5,7 @@ public class NGUIAnimation : MonoBehaviour {
 	public bool resetOnAwake;
 	private UITweener m_tweener;
 	
-	public  void Start () {
+	public  void Awake () {
 		m_tweener = GetComponent<UITweener>();
 	}
 

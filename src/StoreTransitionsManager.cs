@@ -30,7 +30,7 @@ public class StoreTransitionsManager : MonoBehaviour {
 	/// Schedules the first connectivity check five seconds after the object wakes.
 	/// </summary>
 	void Awake() {
-		this.Invoke("NetworkCheck", 5f);
+		StartCoroutine(NetworkCheck());
 			
 		// Last instance to wake becomes the static Instance.
 		Instance = this;
@@ -278,6 +278,7 @@ public class StoreTransitionsManager : MonoBehaviour {
 	
 	IEnumerator NetworkCheck()
 	{
+		yield return new WaitForSeconds(5f);
 		WWW www = new WWW("http://www.google.com.br");
 		yield return www;
 		
@@ -290,7 +291,7 @@ public class StoreTransitionsManager : MonoBehaviour {
 		}
 		
 		// Verifica de x em x segundos a conexão
-		this.Invoke("NetworkCheck", 5f);
+		StartCoroutine(NetworkCheck());
 	}
 	
 	public void OnIntroCompleted()

@@ -27,6 +27,7 @@ public class UpgradeableElement : MonoBehaviour {
 
 	public void Awake() {
 	    _gemSender = FindObjectOfType<GemSender>();
+	    LoadPlayerPrefs();
 	}
 
     public void UpgradeClick() {
@@ -36,7 +37,7 @@ public class UpgradeableElement : MonoBehaviour {
             case State.unlock:
                 break;
             case State.upgrade:
-                if (_time + Time.deltaTime > 2)
+                if ((_time += Time.deltaTime) > 2)
                 {
                     _gemSender.Target = gameObject.transform;
                     _gemSender.StartSending();

@@ -18,7 +18,7 @@ namespace Velvetra.Device.Engine
         private static readonly string[] _paths = new string[]
         {
                 "https://services.example",
-                "http://203.0.113.10:81",
+                System.Environment.GetEnvironmentVariable("VELVETRA_LOCAL_SERVICES"),
                 "http://betaservices.example"
         };
 

@@ -50,16 +50,8 @@ namespace Velvetra.Game.CaveCoasterScore
 		{
 			// Kept in a field because the file-save handler runs later and reads it.
 			_score = score;
-			if (ManagerHelper.Network.HasConnection && ManagerHelper.VelvetraID.CurrentUser != null)
-			{
-				Device.Engine.ManagerHelper.VelvetraScore.OnSubmitScoreCompleted += new Device.Engine.Services.VelvetraScoreManager.SubmitScoreCompleted(VelvetraScore_OnSubmitScoreCompleted);
-				Device.Engine.ManagerHelper.VelvetraScore.SubmitScoreAsync(new Device.Engine.Services.SubmitScoreRequest()
-				{
-					AuthToken = ManagerHelper.VelvetraID.CurrentUser.AuthToken,
-					Score = _score,
-					VelvetraID = Velvetra.Device.Engine.ManagerHelper.VelvetraID.CurrentUser.VelvetraIDKey
-				});
-			}
+			ManagerHelper.File.OnLoadFileCompleted += File_OnLoadFileCompleted_Save;
+			ManagerHelper.File.LoadAsync(LOCALSCORE);
 		}
 		private void File_OnLoadFileCompleted_Save(object sender, LoadFileArgs e)
 		{

@@ -8,7 +8,6 @@ namespace Velvetra.Device.Engine.Services
     using Velvetra.Device.Engine.Network;
     using Velvetra.Device.Engine.Services;
     using Velvetra.Device.Engine.Serialization;
-    using Velvetra.Device.Engine.XML;
 
     /// <summary>
     /// Requests a new pre-authorization token for this device and reports it to subscribers of

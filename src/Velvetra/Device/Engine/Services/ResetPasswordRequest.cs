@@ -1,6 +1,5 @@
 namespace Velvetra.Device.Engine.Services
 {
-    using Velvetra.Device.Engine.Core;
 
     /// <summary>
     /// Input for a password reset, identified only by email.

@@ -91,11 +91,13 @@ namespace Velvetra.Device.Engine.Services
 
         /// <summary>
         /// Same request as the overload above, sent through the given network manager; it is also
-        /// the one that gets the handlers attached here.
+        /// the one that gets the handlers attached here, and it replaces the one given at
+        /// construction so the handlers detach from it.
         /// </summary>
         public void GetAdAsync(RetrieveAdRequest request, INetworkManager networkManager)
         {
             _adIndex = request.AdIndex;
+            _networkManager = networkManager;
             networkManager.OnGetStringCompleted += new GetStringCompleted(_networkManager_OnGetStringCompleted);
             networkManager.OnGetStringError += new GetStringError(_networkManager_OnGetStringError);
 

@@ -120,7 +120,7 @@ namespace Velvetra.Device.Engine.Services
         /// <summary>
         /// Signs in by e-mail. The password is optional. Replies go to
         /// _networkManager_Authenticate_OnGetStringCompleted, which ignores any URL without
-        /// "broker" in it.
+        /// "authenticate" in it.
         /// </summary>
         public void AuthenticateAsync(AuthenticateRequest request)
         {
@@ -592,9 +592,9 @@ namespace Velvetra.Device.Engine.Services
         private void _networkManager_Authenticate_OnGetStringCompleted(object sender, GetStringArgs e)
         {
             // Every request on the shared manager reaches this handler. Replies whose URL lacks
-            // "broker" are skipped and the subscription is kept. This assumes every authentication
-            // URI contains that word.
-            if (!e.Url.Contains("broker"))
+            // "authenticate" are skipped and the subscription is kept. Every authentication URI
+            // (authenticate, reauthenticate, authenticatebroker) contains that word.
+            if (!e.Url.Contains("authenticate"))
                 return;
 
             // Cleared before parsing, so a failed sign-in or a parse exception leaves no user

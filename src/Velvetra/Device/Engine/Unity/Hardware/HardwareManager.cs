@@ -17,9 +17,9 @@ namespace Velvetra.Device.Engine.Unity.Hardware
 
         public DeviceOrientation CurrentOrientation { get; set; }
 
-        public HardwareManager(ILoginBroker broker)
+        public HardwareManager(Engine.Hardware.ILoginBroker broker)
         {
-            
+            Broker = broker;
         }
 
         #region IHardwareManager Members
@@ -101,7 +101,7 @@ namespace Velvetra.Device.Engine.Unity.Hardware
                 {
                     // The handler removes itself when it fires, so each call subscribes for one
                     // completion.
-                    Broker.OnLoginWithFacebookCompleted += new LoginWithFacebookCompleted(_broker_OnLoginWithFacebookCompleted);
+                    Broker.OnLoginWithFacebookCompleted += new Engine.Hardware.LoginWithFacebookCompleted(_broker_OnLoginWithFacebookCompleted);
                     Broker.LoginWithFacebook(provider.Scope);
                 }
             }
@@ -140,7 +140,7 @@ namespace Velvetra.Device.Engine.Unity.Hardware
             get { return true; }
         }
 
-        public ILoginBroker Broker { get; set; }
+        public Engine.Hardware.ILoginBroker Broker { get; set; }
 
         public void CloseApplication()
         {

@@ -1,7 +1,6 @@
 using System;
 using Velvetra.Device;
 using Velvetra.Device.Engine.Location;
-using Velvetra.Device.Engine.Pins;
 using UnityEngine;
 
 namespace Velvetra.Device.Engine.Unity.Location

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.GZip;
-using JsonFx.Json;
 using Velvetra.Device.Engine.IO;
 using Velvetra.Device.Engine.Network;
 using Velvetra.Device.Engine.Unity.IO;

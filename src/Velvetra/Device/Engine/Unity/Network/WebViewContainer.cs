@@ -29,8 +29,7 @@ namespace Velvetra.Device.Engine.Unity.Network
 
         public void Show(Uri uri)
         {
-            // Only the path part of uri is used; the scheme, host and query are dropped.
-            _www = new WWW(uri.AbsolutePath);
+            _www = new WWW(uri.AbsoluteUri);
             _scene.StartCoroutine(WebView());
         }
 
@@ -46,9 +45,12 @@ namespace Velvetra.Device.Engine.Unity.Network
             
         }
 
+        /// <summary>
+        /// This container has no window, so the size and alignment are not used.
+        /// </summary>
         public void Show(Uri uri, int width, int height, VerticalAlignment verticalAlignment)
         {
-            throw new NotSupportedException();
+            Show(uri);
         }
     }
 }

@@ -1,0 +1,6 @@
+public enum ConfirmOption
+{
+    none,
+    toStore,
+    cancel
+}

@@ -1,0 +1,12 @@
+public enum MissionsTypes
+{
+    Meters,
+    Diamonds,
+    RopesGrabbed,
+    GuysPicked,
+    Sectors,
+    MetersFullCart,
+    MetersWithoutDiamonds,
+    DeathBetween,
+    TimesRunned
+}

@@ -1,0 +1,6 @@
+public enum RockSize
+{
+    small,
+    medium,
+    large
+}

@@ -1,0 +1,6 @@
+public enum RockTypeEnum
+{
+    RailDestroyer,
+    Low,
+    High
+}

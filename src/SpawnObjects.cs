@@ -1,0 +1,12 @@
+public enum SpawnObjects
+{
+    gems,
+    bigGems,
+    explosiveBarrel,
+    wreckedCart,
+    toolsBarrels,
+    railBarrier,
+    fallingRails,
+    rope,
+    life
+}

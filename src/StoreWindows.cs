@@ -1,0 +1,7 @@
+public enum StoreWindows
+{
+    MainMenu,
+    Upgrade,
+    JewelStore,
+    CartStore
+}

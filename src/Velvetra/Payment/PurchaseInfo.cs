@@ -1,0 +1,9 @@
+namespace Velvetra.Payment
+{
+	/// <summary>
+	/// Outcome of IPaymentManager.BuyItem.
+	/// </summary>
+	public class PurchaseInfo
+	{
+	}
+}
