@@ -165,7 +165,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void Clear() { values = new Dictionary<string, object>(); }
+        // Forgets the values in memory; the next use reads the saved file again, as a new start does.
+        internal static void Clear() { values = null; }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
