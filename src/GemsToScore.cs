@@ -31,11 +31,11 @@ public class GemsToScore : MonoBehaviour
         m_stopSendGems = true;
 
         var missions = GameObject.FindObjectsOfType<MissionBehaviour>();
-        Controller.Instance.SaveUserData(Player.LoadedData);
         for (int i = 0; i < missions.Length; i++)
         {
             missions[i].GetNewMission(true);
         }
+        Controller.Instance.SaveUserData(Player.LoadedData);
     }
 
     public void SendGems(Vector3 initialPosition, int gemsToSend, Action onCompleted, Steps steps = Steps.two)

@@ -87,6 +87,8 @@ public class MissionBehaviour : MonoBehaviour
         {
             requestNewMissions = false;
             Player.LoadedData.Gems += Controller.MISSIONS_REWARDS[m_mission.Level - 1];
+            m_mission.IsCurrent = false;
+            Controller.Instance.SaveMission(m_mission);
             MissionsManager.Instance.CurrentMissions.Remove(m_mission);
             NewMission(fromResume);
         }
@@ -280,6 +282,7 @@ public class MissionBehaviour : MonoBehaviour
         if (requestNewMissions)
         {
             m_mission.IsCurrent = false;
+            Controller.Instance.SaveMission(m_mission);
             MissionsManager.Instance.CurrentMissions.Remove(m_mission);
             requestNewMissions = false;
             // The light ramps up, the mission is swapped while the light is bright, then the light

@@ -56,13 +56,14 @@ public class PauseControl : MonoBehaviour
 
     public void BackToMenu()
     {
-        // The level only changes when the modal reports a yes; Resume runs first so time scale and
-        // audio are back to normal in the menu.
+        // The level only changes when the modal reports a yes; Resume runs first so audio is back to
+        // normal in the menu, and time is unfrozen after the countdown it starts.
         ExitGameModal.instance.Show( (bool e) => 
             {
                 if(e)
                 {
                     Resume();
+                    Time.timeScale = 1;
                     Application.LoadLevel("Menu");
                 }
             });

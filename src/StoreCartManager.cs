@@ -13,7 +13,7 @@ public class StoreCartManager : MonoBehaviour
     public UILabel description;
     public UI2DSprite cartSkills;
 
-    private Controller.Carts CartID;
+    private Controller.Carts? CartID;
     private List<GameObject> Carts;
 
     // Use this for initialization
@@ -60,8 +60,7 @@ public class StoreCartManager : MonoBehaviour
         gems.text = Player.LoadedData.Gems.ToString();
         bigGems.text = Player.LoadedData.BigGems.ToString();
 
-        // Buttons refresh only when the centered cart changes. CartID starts at the enum's default
-        // value, so that cart gets no refresh until the selection moves.
+        // Buttons refresh only when the centered cart changes.
         if (CartID != carousel.GetCurrentItem().ID)
         {
             CartID = carousel.GetCurrentItem().ID;

@@ -152,9 +152,7 @@ public class StoreTransitionsManager : MonoBehaviour {
 		
 		carsStoreTweener.PlayReverse();
 		
-		// Registered on the jewel tweener, so the cart panel is deactivated the next time the
-		// jewel tween finishes, not when the cart reverse ends.
-		jewelStoreTweener.AddOnFinished(new EventDelegate.Callback(ReverseCartStoreComplete));
+		carsStoreTweener.AddOnFinished(new EventDelegate.Callback(ReverseCartStoreComplete));
 	}
 
 	void ReverseCartStoreComplete()
@@ -227,9 +225,7 @@ public class StoreTransitionsManager : MonoBehaviour {
 		
 		jewelStoreTweener.PlayReverse();
 		
-		// Registered on the cart tweener, so the jewel panel is deactivated the next time the cart
-		// tween finishes.
-		carsStoreTweener.AddOnFinished( new EventDelegate.Callback( teste ) );
+		jewelStoreTweener.AddOnFinished( new EventDelegate.Callback( teste ) );
 		
 	}
 

@@ -36,7 +36,8 @@ public class ToastManager : MonoBehaviour
     IEnumerator HandleAnimation(float duration)
     {
         yield return new WaitForSeconds(duration);
-        // The callback is added on every Show, so repeated toasts add it again each time.
+        // The callback is added on every Show and removes itself when it runs, so a later toast's
+        // fade-in does not hide it.
         m_tweener.AddOnFinished(new EventDelegate.Callback(callback));
         m_tweener.PlayReverse();
         
@@ -44,6 +45,7 @@ public class ToastManager : MonoBehaviour
 
     void callback()
     {
+        m_tweener.RemoveOnFinished(new EventDelegate(callback));
         m_gameObject.SetActive(false);
     }
 }

@@ -215,13 +215,18 @@ namespace Services
         private object CreateSimple(NameValueCollection f)
         {
             if (string.IsNullOrEmpty(f["email"]) || string.IsNullOrEmpty(f["password"]))
-                return Reply("IdReturnCode", MissingField, "E-mail and password are required");
+                return Created(MissingField, "E-mail and password are required", null);
             if (FindByEmail(f["email"]) != null)
-                return Reply("IdReturnCode", AlreadyExists, "E-mail already registered");
-            Account account = NewAccount(f["email"], f["password"], f["userName"]);
-            var reply = Reply("IdReturnCode", Success, "Account created");
-            reply["VelvetraIdKey"] = account.Key;
-            reply["AuthToken"] = account.AuthToken;
+                return Created(AlreadyExists, "E-mail already registered", null);
+            return Created(Success, "Account created", NewAccount(f["email"], f["password"], f["userName"]));
+        }
+
+        /// <summary>The library reads both keys of every createsimple reply, also on failure.</summary>
+        private static Dictionary<string, object> Created(int code, string message, Account account)
+        {
+            var reply = Reply("IdReturnCode", code, message);
+            reply["VelvetraIdKey"] = account == null ? null : account.Key;
+            reply["AuthToken"] = account == null ? null : account.AuthToken;
             return reply;
         }
 

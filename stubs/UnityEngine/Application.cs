@@ -1,7 +1,7 @@
 // Part of the engine stand-in: stands in for Unity 4's Application, Time, Input, Screen, PlayerPrefs,
 // Resources, Debug, SystemInfo and Handheld. Time and Input change only when EngineHost steps a frame.
 // PlayerPrefs live in memory, are written to <persistentDataPath>/PlayerPrefs.json on Save and read back
-// from there on first use in a process. Resources.Load answers, in order: an asset registered with
+// from there on first use after the start or an EngineHost.Reset (a restart). Resources.Load answers, in order: an asset registered with
 // EngineHost.Register; a text asset from the game's Resources folder (env UNITY_RESOURCES_PATH, else the
 // nearest src/Resources above the program); else a blank placeholder of the asked type named after the
 // path (a GameObject placeholder outside the scene when no type is asked, as for prefabs).
@@ -260,5 +260,6 @@ namespace UnityEngine
         public static int Vibrations { get; private set; }
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { MoviesPlayed.Add(path); return true; }
         public static void Vibrate() { Vibrations++; }
+        internal static void Reset() { MoviesPlayed.Clear(); Vibrations = 0; }
     }
 }

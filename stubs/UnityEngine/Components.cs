@@ -121,6 +121,8 @@ namespace UnityEngine
         Material _material;
         public Material material { get { return _material ?? (_material = new Material(sharedMaterial ?? new Material("Default"))); } set { _material = value; } }
         public Material sharedMaterial { get; set; }
+        /// <summary>A copy made by Instantiate shares the material but makes its own instance when asked.</summary>
+        internal void Cloned() { if (_material != null) sharedMaterial = _material; _material = null; }
         public int sortingOrder { get; set; }
         /// <summary>Centred on the transform; a SpriteRenderer's size is its sprite's size times the scale.</summary>
         public Bounds bounds

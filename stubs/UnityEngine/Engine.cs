@@ -35,7 +35,7 @@ namespace UnityEngine
                 if (go.transform.parent == null) Engine.DestroyNow(go);
             Engine.objects.Clear(); Engine.behaviours.Clear(); Engine.pendingStart.Clear();
             Engine.invokes.Clear(); Engine.coroutines.Clear(); Engine.toDestroy.Clear();
-            Engine.pendingLevel = null; Engine.assets.Clear(); Engine.loaded.Clear();
+            Engine.pendingLevel = null; Engine.pendingLevelOp = null; Engine.assets.Clear(); Engine.loaded.Clear();
             PlayerPrefs.Clear();
             Time.Reset();
             Input.Reset();
@@ -46,7 +46,8 @@ namespace UnityEngine
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Platform = RuntimePlatform.Android;
             Language = SystemLanguage.English;
-            Social.Reset(); AndroidJavaObject.Calls.Clear();
+            Social.Reset(); AndroidJavaObject.Calls.Clear(); Handheld.Reset();
+            AudioListener.pause = false; AudioListener.volume = 1f;
             Errors.Clear();
         }
 
@@ -388,6 +389,7 @@ namespace UnityEngine
                 if (c.GetType().Assembly == typeof(Object).Assembly && !(c is MonoBehaviour))
                 {
                     nc = (Component)c.ShallowCopy();
+                    (nc as Renderer)?.Cloned();
                 }
                 else nc = (Component)Activator.CreateInstance(c.GetType(), true);
                 map[c] = nc;

@@ -14,6 +14,10 @@ public abstract class GameTest : IDisposable
 {
     public static readonly Services.ServicesServer Server = StartServer();
 
+    // An explicit static constructor makes the server start before the first test, not at the
+    // first use of Server (the library reads VELVETRA_LOCAL_SERVICES once).
+    static GameTest() { }
+
     static Services.ServicesServer StartServer()
     {
         var server = new Services.ServicesServer();

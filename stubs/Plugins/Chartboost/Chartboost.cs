@@ -1,8 +1,9 @@
 // Stand-in for the Chartboost SDK (ChartboostSDK): records the calls and raises the SDK's events.
 // With no device there is no screen to look at, so a shown More Apps screen is dismissed and
-// closed straight after it is displayed.
+// closed straight after it is displayed. Without a connection More Apps fails to load.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace ChartboostSDK
 {
@@ -17,8 +18,8 @@ namespace ChartboostSDK
         public override string ToString() { return name; }
     }
 
-    /// <summary>Why an impression failed; this stand-in never fails.</summary>
-    public enum CBImpressionError { Internal }
+    /// <summary>Why an impression failed; this stand-in fails only without a connection.</summary>
+    public enum CBImpressionError { Internal, InternetUnavailable }
 
     public static class Chartboost
     {
@@ -56,6 +57,8 @@ namespace ChartboostSDK
         public static void cacheMoreApps(CBLocation location)
         {
             Calls.Add("cacheMoreApps " + location);
+            if (FailedOffline(location))
+                return;
             if (didCacheMoreApps != null)
                 didCacheMoreApps(location);
         }
@@ -66,6 +69,8 @@ namespace ChartboostSDK
         public static void showMoreApps(CBLocation location)
         {
             Calls.Add("showMoreApps " + location);
+            if (FailedOffline(location))
+                return;
             if (shouldDisplayMoreApps != null)
                 foreach (Func<CBLocation, bool> should in shouldDisplayMoreApps.GetInvocationList())
                     if (!should(location))
@@ -76,6 +81,15 @@ namespace ChartboostSDK
                 didDismissMoreApps(location);
             if (didCloseMoreApps != null)
                 didCloseMoreApps(location);
+        }
+
+        private static bool FailedOffline(CBLocation location)
+        {
+            if (Application.internetReachability != NetworkReachability.NotReachable)
+                return false;
+            if (didFailToLoadMoreApps != null)
+                didFailToLoadMoreApps(location, CBImpressionError.InternetUnavailable);
+            return true;
         }
     }
 }
