@@ -3,6 +3,7 @@
 // then steps frames until the "Menu" scene loads, and prints what happened.
 using System;
 using UnityEngine;
+using Velvetra.Device.Engine;
 using Velvetra.Device.Engine.Unity;
 using Velvetra.Game.CaveCoasterScore;
 
@@ -29,6 +30,8 @@ static class Program
             profile.Gems, profile.BigGems, profile.Distance, profile.TimesRunned);
         Console.WriteLine("jewel: {0}, selected cart: {1}, high score: {2}",
             Player.CurrentJewel, Controller.SelectedCart(), Controller.GetHighScore());
+        Console.WriteLine("start number {0} on this device; missions in progress: {1}",
+            ManagerHelper.Configuration.GetValue("TOTALUSES").Value, MissionsManager.Instance.CurrentMissions.Count);
         foreach (Exception error in EngineHost.Errors)
             Console.WriteLine("script error: " + error.Message);
         PlayerPrefs.Save();

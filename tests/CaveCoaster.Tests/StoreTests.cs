@@ -383,6 +383,7 @@ public class StoreTests : GameTest
         EngineHost.KeyDown(KeyCode.Escape);
         EngineHost.Run(0.6f);
         Assert.Equal(0f, st.store.GetComponent<UIPanel>().alpha);
+        // The connectivity check every 5 s requests a real address, which fails here (no network).
         Assert.True(StepUntil(() => !getMoreGems.activeSelf, 6f));
         EngineHost.KeyDown(KeyCode.Escape);
         EngineHost.Step();
