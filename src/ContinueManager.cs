@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Velvetra.Game.CaveCoasterScore;
 
 /// <summary>
 /// Offers a continue for a price in big gems after a death. The answer goes to the callback given

@@ -84,7 +84,7 @@ public class Controller : MonoBehaviour
     public static readonly float COLOR_CHANGE_SPEED = 2f;
     // Miners a cart holds; there are three falling-miner prefabs and seat layouts.
     public static readonly int MAX_LIFE = 3;
-    // Percent chance that a new sector is dark.
+    // A sector after a lit one is dark with a chance of DARK_SECTOR + 1 in 100.
     public static readonly int DARK_SECTOR = 30;
     public static readonly int MAX_UPGRADE_LEVEL = 5;
     public static readonly string GOOGLE_PLAY_BOARD_ID = "YOUR_LEADERBOARD_ID";
@@ -252,7 +252,7 @@ public class Controller : MonoBehaviour
         var data = new StageData();
         data.Life = PlayerPrefs.GetInt("UserLife");
         data.Sector = PlayerPrefs.GetInt("UserSector");
-        // Big gems first, so a gem count of a whole batch or more still converts onto them.
+        // Big gems first, so a gem count of more than one batch still converts onto them.
         data.BigGems = PlayerPrefs.GetInt("UserBigGems");
         data.Gems = PlayerPrefs.GetInt("UserGems");
         data.StageGems = PlayerPrefs.GetInt("UserStageGems");
@@ -336,8 +336,6 @@ public class Controller : MonoBehaviour
 
     public void HideMessageBox()
     {
-        if (m_messageBox == null)
-            return;
         m_messageBox.tweener.PlayReverse();
         m_messageBox.backgroundTweener.PlayReverse();
     }

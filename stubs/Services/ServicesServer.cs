@@ -33,15 +33,13 @@ namespace Services
 
         public class Order
         {
-            public string Key, AccountKey, ProductItem, BrokerKey, SignedRequest;
+            public string Key, AccountKey, ProductItem, SignedRequest;
             public int Amount, PayTypeCode;
-            public bool Paid;
         }
 
         /// <summary>confirmorder answers paid (ReturnCode 0) only while this is true.</summary>
         public bool Paid;
         public string BaseUrl { get; private set; }
-        public int Port { get; private set; }
 
         // What the server holds; public so a test can look.
         public readonly List<Account> Accounts = new List<Account>();
@@ -79,19 +77,10 @@ namespace Services
                 try { listener.Start(); }
                 catch (HttpListenerException) when (port == 0 && attempt < 5) { listener.Close(); continue; }
                 _listener = listener;
-                Port = p;
                 BaseUrl = "http://127.0.0.1:" + p;
                 break;
             }
             Task.Run(Loop);
-        }
-
-        public void Stop()
-        {
-            var listener = _listener;
-            _listener = null;
-            if (listener != null)
-                listener.Close();
         }
 
         private async Task Loop()
@@ -123,8 +112,6 @@ namespace Services
                 {
                     if (api.Success)
                         reply = Api(api.Groups[2].Value.ToLowerInvariant(), api.Groups[1].Value, form);
-                    else if (path == "/preauth")
-                        reply = PreAuthPage(context.Request.HttpMethod, form);
                     else if (path.StartsWith("/pay/") && Orders.Any(o => o.Key == path.Substring(5)))
                         reply = BaseUrl + path + "/done?paid=" + (Paid ? "true" : "false");
                 }
@@ -136,7 +123,7 @@ namespace Services
                 else if (reply is string)
                 {
                     body = (string)reply;
-                    type = body.StartsWith("<") ? "text/html" : "text/plain";
+                    type = "text/plain";
                 }
                 else
                     body = JsonSerializer.Serialize(reply, JsonOptions);
@@ -172,7 +159,7 @@ namespace Services
                 case "smyowlid/resetpassword": return ResetPassword(f);
                 case "velvetraid/submitfeedback": return SubmitFeedback(f);
                 case "product/setusagetoproduct": return SetUsage(f);
-                case "velvetraid/getpreauthtoken": return GetPreAuthToken(f, version);
+                case "velvetraid/getpreauthtoken": return GetPreAuthToken(version);
                 case "velvetraid/getpreauthstatus": return GetPreAuthStatus(f, version);
                 case "smyowlscore/sendscore": return SendScore(f);
                 case "smyowlscore/getranking": return GetRanking(f);
@@ -342,9 +329,9 @@ namespace Services
             return reply;
         }
 
-        // ---- pre-auth tokens: pending until the user signs in on the page at URL ----
+        // ---- pre-auth tokens: pending until AuthorizePreAuth signs an account in on them ----
 
-        private object GetPreAuthToken(NameValueCollection f, string version)
+        private object GetPreAuthToken(string version)
         {
             string token = Guid.NewGuid().ToString("N");
             _preAuth[token] = null;
@@ -386,14 +373,6 @@ namespace Services
             }
         }
 
-        private string PreAuthPage(string method, NameValueCollection f)
-        {
-            if (method == "POST")
-                return AuthorizePreAuth(f["token"], f["email"], f["password"]) ? "Signed in" : "Sign-in failed";
-            return "<form method=\"post\"><input type=\"hidden\" name=\"token\" value=\"" + HttpUtility.HtmlAttributeEncode(f["token"])
-                + "\"><input name=\"email\"><input name=\"password\" type=\"password\"><button>Sign in</button></form>";
-        }
-
         // ---- score ----
 
         private object SendScore(NameValueCollection f)
@@ -429,7 +408,7 @@ namespace Services
                 foreach (var entry in scores.OrderByDescending(s => s.Value[0]))
                 {
                     position++;
-                    if (!string.IsNullOrEmpty(onlyKey) ? entry.Key != onlyKey : position > 100)
+                    if (!string.IsNullOrEmpty(onlyKey) && entry.Key != onlyKey)
                         continue;
                     Account account = Accounts.First(a => a.Key == entry.Key);
                     items.Add(new Dictionary<string, object>
@@ -473,7 +452,7 @@ namespace Services
             var order = new Order
             {
                 Key = Guid.NewGuid().ToString("N"), AccountKey = account.Key, Amount = amount, PayTypeCode = payType,
-                ProductItem = f["productItem"], BrokerKey = f["evritroPayBrokerKey"]
+                ProductItem = f["productItem"]
             };
             Orders.Add(order);
             var reply = Reply("ReturnCode", Success, "Order created");
@@ -488,7 +467,6 @@ namespace Services
             if (account == null || order == null || order.AccountKey != account.Key)
                 return Reply("ReturnCode", account == null ? NotAuthorized : NotFound, "Unknown order");
             order.SignedRequest = f["signedRequest"];
-            order.Paid = Paid;
             return Paid ? Reply("ReturnCode", Success, "Paid") : Reply("ReturnCode", NotPaid, "Not paid");
         }
 

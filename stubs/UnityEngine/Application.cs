@@ -13,16 +13,15 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3, UnityWeb = 4 }
-    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Portuguese = 28, Russian = 30, Spanish = 34, Unknown = 42 }
-    public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
+    public enum SystemLanguage { English = 10, Portuguese = 28 }
+    public enum FullScreenMovieControlMode { CancelOnInput = 2 }
 
     public static class Application
     {
         public static string loadedLevelName { get; internal set; } = "";
-        public static RuntimePlatform platform { get { return EngineHost.Platform; } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
         public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
 
@@ -83,7 +82,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27, Space = 32 }
 
     public enum LocationServiceStatus { Stopped = 0, Initializing = 1, Running = 2, Failed = 3 }
     public struct LocationInfo
@@ -99,11 +98,11 @@ namespace UnityEngine
         public void Start() { status = LocationServiceStatus.Failed; }
     }
 
-    /// <summary>State set by EngineHost (MouseDown/MouseUp/MousePosition/KeyDown/KeyUp) for the next frame.
-    /// A press sets the button held and "Down" for that one frame; a release clears it and sets "Up".</summary>
+    /// <summary>State set by EngineHost (MouseDown/MouseUp/MousePosition/KeyDown) for the next frame.
+    /// A press sets "Down" for that one frame; a release sets "Up".</summary>
     public static class Input
     {
-        static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+        static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>();
         static readonly HashSet<string> nextDown = new HashSet<string>(), nextUp = new HashSet<string>();
         internal static Vector3 mousePositionField;
         public static readonly LocationService location = new LocationService();
@@ -112,30 +111,28 @@ namespace UnityEngine
         internal static void Release(string k) { nextUp.Add(k); }
         internal static void BeginFrame()
         {
-            foreach (var k in nextDown) { held.Add(k); down.Add(k); }
-            foreach (var k in nextUp) { held.Remove(k); up.Add(k); }
+            foreach (var k in nextDown) down.Add(k);
+            foreach (var k in nextUp) up.Add(k);
             nextDown.Clear(); nextUp.Clear();
         }
         internal static void EndFrame() { down.Clear(); up.Clear(); }
         internal static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); nextDown.Clear(); nextUp.Clear();
+            down.Clear(); up.Clear(); nextDown.Clear(); nextUp.Clear();
             mousePositionField = Vector3.zero;
             location.status = LocationServiceStatus.Stopped;
         }
 
         public static Vector3 mousePosition { get { return mousePositionField; } }
-        public static bool GetMouseButton(int button) { return held.Contains("mouse" + button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains("mouse" + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains("mouse" + button); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key.ToString()); }
     }
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 960;
-        public static int height { get; internal set; } = 540;
+        public static int width { get; } = 960;
+        public static int height { get; } = 540;
     }
 
 

@@ -2,20 +2,17 @@
 // renderers, camera, light, 2D bodies and colliders, audio). No rendering, physics or sound happen:
 // - Rigidbody2D keeps velocity, mass, gravityScale, isKinematic as plain state; nothing moves it.
 //   AddForce treats the force as an impulse: velocity += force / mass (mass 1 by default).
-// - Physics2D.OverlapCircleAll tests the active colliders' centres (plus a circle's radius or half a
-//   box's smaller side) against the circle; there is no other collision detection, so collision and
+// - Physics2D.OverlapCircleAll tests the active colliders' centres (plus half a box's smaller side)
+//   against the circle; there is no other collision detection, so collision and
 //   trigger messages (OnTriggerEnter2D...) come only from EngineHost.Send.
 // - AudioSource.Play only sets isPlaying.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentField;
         internal readonly List<Transform> children = new List<Transform>();
@@ -40,9 +37,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentField == null ? ls : Vector3.Scale(parentField.lossyScale, ls); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -56,28 +50,11 @@ namespace UnityEngine
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            var q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self) lr = lr * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
+        public void Rotate(Vector3 eulerAngles) { lr = lr * Quaternion.Euler(eulerAngles); }
 
-        public Transform parent { get { return parentField; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        public Transform parent { get { return parentField; } set { SetParent(value); } }
+        void SetParent(Transform p)
         {
             if (p == parentField) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
@@ -85,18 +62,14 @@ namespace UnityEngine
             parentField?.children.Remove(this);
             parentField = p;
             p?.children.Add(this);
-            if (worldPositionStays)
-            {
-                position = wp; rotation = wr;
-                var ps = p == null ? Vector3.one : p.lossyScale;
-                ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
-            }
+            position = wp; rotation = wr;
+            var ps = p == null ? Vector3.one : p.lossyScale;
+            ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             Engine.ActivationChanged(go, was);
         }
         public Transform root { get { var t = this; while (t.parentField != null) t = t.parentField; return t; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         /// <summary>A descendant by name, or by a "a/b/c" path of child names.</summary>
         public Transform Find(string name)
@@ -138,7 +111,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
     public class TrailRenderer : Renderer { }
     public class ParticleSystem : Component { }
@@ -167,18 +139,15 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
         public Vector3 extents { get { return size * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
     }
 
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
     }
 
@@ -218,7 +187,6 @@ namespace UnityEngine
 
     public class PhysicsMaterial2D : Object
     {
-        public PhysicsMaterial2D() { }
         public PhysicsMaterial2D(string name) { this.name = name; }
         public float bounciness { get; set; }
         public float friction { get; set; } = 0.4f;
@@ -243,14 +211,12 @@ namespace UnityEngine
     {
         internal bool enabledField = true;
         public bool enabled { get { return enabledField; } set { enabledField = value; } }
-        public bool isTrigger { get; set; }
     }
     public class BoxCollider : Collider { }
 
     /// <summary>What OnCollisionEnter2D/Stay2D receive; the host builds one for EngineHost.Send.</summary>
     public class Collision2D
     {
-        public Collision2D() { }
         public Collision2D(Collider2D collider) { this.collider = collider; }
         public Collider2D collider { get; set; }
         public Rigidbody2D rigidbody { get { return collider?.GetComponentInParent<Rigidbody2D>(); } }
@@ -260,9 +226,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = -5;
-
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask)
         {
             return Engine.SceneObjects().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
                 .SelectMany(g => g.comps.OfType<Collider2D>())

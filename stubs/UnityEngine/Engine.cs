@@ -1,9 +1,9 @@
 // Part of the engine stand-in: the runtime behind Unity 4's object model (scene registry, lifecycle,
 // messages, Instantiate, Destroy, Invoke, coroutines) and EngineHost, the small host API (not Unity API)
-// with which the example and the tests do the engine's part. See /work/notes/host-api.md.
+// with which the example and the tests do the engine's part. Its members are described where they stand.
 //
 // One frame (EngineHost.Step): time advances; pending Starts; FixedUpdate (every 0.02 s of scaled time);
-// Update; due Invokes; coroutines waiting on null/true/WaitForSeconds/WWW/AsyncOperation/Coroutine;
+// Update; due Invokes; coroutines waiting on null/true/WaitForSeconds/WWW/AsyncOperation;
 // LateUpdate; coroutines waiting on WaitForEndOfFrame; due Destroys; a pending LoadLevel.
 // A coroutine that yields a WWW resumes on the next frame with the response in: that frame blocks
 // until the request has finished (or timed out), so runs stay deterministic.
@@ -24,7 +24,6 @@ namespace UnityEngine
         /// <summary>Called with the level name whenever Application.LoadLevel(Async) loads a level.</summary>
         public static Action<string> SceneLoader;
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
         public static SystemLanguage Language { get; set; } = SystemLanguage.English;
 
         /// <summary>Destroys every object (calling OnDisable/OnDestroy), clears PlayerPrefs in memory,
@@ -44,7 +43,6 @@ namespace UnityEngine
             Application.OpenedURLs.Clear(); Application.quitRequested = false;
             SceneLoader = null;
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            Platform = RuntimePlatform.Android;
             Language = SystemLanguage.English;
             Social.Reset(); AndroidJavaObject.Calls.Clear(); Handheld.Reset();
             AudioListener.pause = false; AudioListener.volume = 1f;
@@ -65,7 +63,7 @@ namespace UnityEngine
         /// OnClick and so on (private methods too; the argument is passed only if the method takes one).</summary>
         public static void Send(GameObject target, string message, object arg = null)
         {
-            target.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            foreach (var c in target.comps.OfType<MonoBehaviour>().ToArray()) Engine.Call(c, message, arg);
         }
 
         /// <summary>OnApplicationFocus/OnApplicationPause to every active script.</summary>
@@ -77,7 +75,6 @@ namespace UnityEngine
         public static void MouseUp(int button = 0) { Input.Release("mouse" + button); }
         public static void MousePosition(Vector3 position) { Input.mousePositionField = position; }
         public static void KeyDown(KeyCode key) { Input.Press(key.ToString()); }
-        public static void KeyUp(KeyCode key) { Input.Release(key.ToString()); }
 
         /// <summary>Resources.Load(path) returns this asset (a prefab made by Prefab, an AudioClip, a TextAsset...).</summary>
         public static void Register(string path, Object asset) { Engine.assets[path] = asset; }
@@ -100,7 +97,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<KeyValuePair<Object, float>> toDestroy = new List<KeyValuePair<Object, float>>();
+        internal static readonly List<Object> toDestroy = new List<Object>();
         internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>(); // Resources.Load answers, one per path and type
         internal static bool makingAsset, inFrame;
@@ -108,7 +105,7 @@ namespace UnityEngine
         internal static AsyncOperation pendingLevelOp;
         static int suspend; // >0 while Instantiate builds a clone: lifecycle waits until it's whole
 
-        internal class InvokeEntry { public MonoBehaviour target; public string method; public float at, repeat; }
+        internal class InvokeEntry { public MonoBehaviour target; public string method; public float at; }
 
         internal static IEnumerable<GameObject> SceneObjects()
         {
@@ -196,14 +193,14 @@ namespace UnityEngine
             var m = Find(mb.GetType(), method, arg != null);
             if (m == null) return false;
             var r = Invoke(mb, m, arg);
-            if (r is IEnumerator e) StartCoroutine(mb, e, method);
+            if (r is IEnumerator e) StartCoroutine(mb, e);
             return true;
         }
 
-        internal static object Invoke(MonoBehaviour mb, string method, object arg, bool report)
+        internal static object Invoke(MonoBehaviour mb, string method, object arg)
         {
             var m = Find(mb.GetType(), method, arg != null);
-            if (m == null) { if (report) Debug.LogError("Method " + method + " not found on " + mb.GetType().Name); return null; }
+            if (m == null) { Debug.LogError("Method " + method + " not found on " + mb.GetType().Name); return null; }
             return Invoke(mb, m, arg);
         }
 
@@ -292,18 +289,18 @@ namespace UnityEngine
         }
 
         // ---------------- destroy ----------------
-        internal static void Destroy(Object obj, float t)
+        internal static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.destroyed) return;
-            if (!inFrame && t <= 0f && !(obj is GameObject) && !(obj is Component)) { obj.destroyed = true; return; }
-            toDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            if (!inFrame && !(obj is GameObject) && !(obj is Component)) { obj.destroyed = true; return; }
+            toDestroy.Add(obj);
         }
 
         static void RunDestroys()
         {
-            var due = toDestroy.Where(p => p.Value <= Time.time).ToList();
-            toDestroy.RemoveAll(p => p.Value <= Time.time);
-            foreach (var p in due) DestroyNow(p.Key);
+            var due = toDestroy.ToList();
+            toDestroy.Clear();
+            foreach (var o in due) DestroyNow(o);
         }
 
         internal static void DestroyNow(Object obj)
@@ -455,9 +452,9 @@ namespace UnityEngine
         }
 
         // ---------------- invoke ----------------
-        internal static void AddInvoke(MonoBehaviour mb, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour mb, string method, float delay)
         {
-            invokes.Add(new InvokeEntry { target = mb, method = method, at = Time.time + delay, repeat = repeat });
+            invokes.Add(new InvokeEntry { target = mb, method = method, at = Time.time + delay });
         }
 
         static void RunInvokes()
@@ -466,13 +463,13 @@ namespace UnityEngine
             {
                 if (!invokes.Contains(inv) || inv.at > Time.time) continue;
                 if (inv.target.destroyed) { invokes.Remove(inv); continue; }
-                if (inv.repeat > 0f) inv.at += inv.repeat; else invokes.Remove(inv);
-                Invoke(inv.target, inv.method, null, true);
+                invokes.Remove(inv);
+                Invoke(inv.target, inv.method, null);
             }
         }
 
         // ---------------- coroutines ----------------
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!mb.go.activeInHierarchy)
@@ -480,7 +477,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, routine = routine, methodName = methodName };
+            var co = new Coroutine { owner = mb, routine = routine };
             coroutines.Add(co);
             Advance(co);
             return co;
@@ -500,7 +497,6 @@ namespace UnityEngine
             object y = co.routine.Current;
             co.frame = Time.frameCount;
             if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
-            if (y is IEnumerator nested) y = StartCoroutine(co.owner, nested, null);
             co.waitingOn = y;
         }
 
@@ -508,7 +504,6 @@ namespace UnityEngine
         {
             co.done = true;
             coroutines.Remove(co);
-            foreach (var parent in coroutines.Where(c => c.waitingOn == co).ToArray()) Advance(parent);
         }
 
         static void RunCoroutines(bool endOfFrame)
@@ -524,7 +519,6 @@ namespace UnityEngine
                 else if (y is WaitForSeconds) ready = Time.time >= co.resumeAt;
                 else if (y is WWW www) ready = www.WaitDone();
                 else if (y is AsyncOperation op) ready = op.isDone;
-                else if (y is Coroutine c) ready = c.done;
                 else ready = co.frame < Time.frameCount;
                 if (ready) Advance(co);
             }
@@ -541,7 +535,7 @@ namespace UnityEngine
         static void LoadLevelNow(string name)
         {
             foreach (var go in SceneObjects().Where(g => g.transform.parent == null && !g.dontDestroy).ToArray()) DestroyNow(go);
-            toDestroy.RemoveAll(p => p.Key.destroyed);
+            toDestroy.RemoveAll(o => o.destroyed);
             Application.loadedLevelName = name;
             EngineHost.SceneLoader?.Invoke(name);
         }

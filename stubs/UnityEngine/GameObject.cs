@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
@@ -19,18 +17,15 @@ namespace UnityEngine
         Transform _transform;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, new Type[0]) { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             asset = Engine.makingAsset;
             Engine.objects.Add(this);
             _transform = (Transform)Engine.Attach(this, new Transform());
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform { get { return _transform; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get { return _tag; } set { _tag = value ?? "Untagged"; } }
         public int layer { get; set; }
         public bool activeSelf { get { return activeField; } }
@@ -90,33 +85,11 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             return Engine.Attach(this, (Component)Activator.CreateInstance(componentType, true));
         }
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var c in comps.OfType<MonoBehaviour>().ToArray())
-                any |= Engine.Call(c, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (var child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, parameter, options);
-        }
 
         // Unity 4 shortcut properties.
         public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
@@ -126,26 +99,10 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Light light { get { return GetComponent<Light>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
 
         public static GameObject Find(string name)
         {
-            if (name == null) return null;
-            string[] parts = name.TrimStart('/').Split('/');
-            foreach (var go in Engine.SceneObjects())
-            {
-                if (name.StartsWith("/") && go.transform.parent != null) continue;
-                if (go.name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
-                var t = go.transform;
-                bool ok = true;
-                for (int i = parts.Length - 2; i >= 0 && ok; i--)
-                {
-                    t = t.parent;
-                    ok = t != null && t.name == parts[i];
-                }
-                if (ok) return go;
-            }
-            return null;
+            return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
@@ -168,18 +125,9 @@ namespace UnityEngine
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(string type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return go.GetComponentsInChildren(t, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type t) { return go.GetComponentInParent(t); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(methodName, parameter, options); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
 
         public Rigidbody2D rigidbody2D { get { return go.rigidbody2D; } }
         public Rigidbody rigidbody { get { return go.rigidbody; } }
@@ -188,7 +136,6 @@ namespace UnityEngine
         public Renderer renderer { get { return go.renderer; } }
         public Light light { get { return go.light; } }
         public AudioSource audio { get { return go.audio; } }
-        public Camera camera { get { return go.camera; } }
     }
 
     public class Behaviour : Component
@@ -212,23 +159,9 @@ namespace UnityEngine
     {
         internal bool awoken, started;
 
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == this); }
-        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-        public bool IsInvoking() { return Engine.invokes.Any(i => i.target == this); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.target == this && i.method == methodName); }
+        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var routine = Engine.Invoke(this, methodName, value, true) as IEnumerator;
-            return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
-        }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => c.owner == this && c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(c => c.owner == this); }
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal object waitingOn;
         internal int frame;
         internal float resumeAt;
@@ -44,7 +43,6 @@ namespace UnityEngine
     {
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
         /// <summary>The fields, form-urlencoded.</summary>
         public byte[] data
         {
@@ -70,9 +68,7 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, (IDictionary)null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, (IDictionary)null) { }
         public WWW(string url, byte[] postData, Hashtable headers) : this(url, postData, (IDictionary)headers) { }
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, (IDictionary)headers) { }
         WWW(string url, byte[] postData, IDictionary headers)
         {
             this.url = url;
@@ -131,7 +127,6 @@ namespace UnityEngine
         public string error { get { return isDone ? _error : null; } }
         public byte[] bytes { get { return isDone ? _bytes : new byte[0]; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(_bytes) : ""; } }
-        public int size { get { return bytes.Length; } }
         /// <summary>The downloaded bytes as a bundle (there is nothing to load from it), or null before done or on error.</summary>
         public AssetBundle assetBundle { get { return isDone && _error == null ? new AssetBundle { name = url, data = _bytes } : null; } }
 

@@ -19,7 +19,7 @@ namespace ChartboostSDK
     }
 
     /// <summary>Why an impression failed; this stand-in fails only without a connection.</summary>
-    public enum CBImpressionError { Internal, InternetUnavailable }
+    public enum CBImpressionError { InternetUnavailable }
 
     public static class Chartboost
     {

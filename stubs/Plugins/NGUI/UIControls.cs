@@ -48,33 +48,21 @@ public class UIRoot : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    /// <summary>Cells in a row (or column when vertical) before the next one starts; 0 is no limit.</summary>
-    public int maxPerLine;
 
     /// <summary>
-    /// Places the active children in cells, in child order: rightwards then downwards for a
-    /// horizontal grid, downwards then rightwards for a vertical one.
+    /// Places the active children in cells, in child order, rightwards in one row.
     /// </summary>
     public void Reposition()
     {
         int x = 0;
-        int y = 0;
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform child = transform.GetChild(i);
             if (!child.gameObject.activeSelf)
                 continue;
-            child.localPosition = new Vector3(x * cellWidth, -y * cellHeight, child.localPosition.z);
-            if (arrangement == Arrangement.Horizontal)
-            {
-                if (++x >= maxPerLine && maxPerLine > 0) { x = 0; y++; }
-            }
-            else if (++y >= maxPerLine && maxPerLine > 0) { y = 0; x++; }
+            child.localPosition = new Vector3(x * cellWidth, 0f, child.localPosition.z);
+            x++;
         }
     }
 }

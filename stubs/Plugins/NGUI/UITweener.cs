@@ -1,15 +1,12 @@
-// Stand-in for NGUI's UITweener and TweenAlpha: a tween runs in Update over its duration (after its
-// delay), forwards from 0 to 1 or in reverse, samples its value each frame, and when it reaches the
-// end turns itself off and executes its onFinished delegates.
+// Stand-in for NGUI's UITweener and TweenAlpha: a tween runs in Update over its duration, forwards
+// from 0 to 1 or in reverse, samples its value each frame, and when it reaches the end turns itself
+// off and executes its onFinished delegates.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public float delay;
     public float duration = 1f;
-    /// <summary>When set (the default), the tween runs in real time, so it also runs while the game is paused.</summary>
-    public bool ignoreTimeScale = true;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
 
     private float mFactor;
@@ -18,15 +15,10 @@ public abstract class UITweener : MonoBehaviour
     private float mStartTime;
     private float mLastTime;
 
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
-
+    /// <summary>Real time, so the tween also runs while the game is paused.</summary>
     private float Now
     {
-        get { return ignoreTimeScale ? Time.realtimeSinceStartup : Time.time; }
+        get { return Time.realtimeSinceStartup; }
     }
 
     void OnEnable()
@@ -40,12 +32,10 @@ public abstract class UITweener : MonoBehaviour
         if (!mStarted)
         {
             mStarted = true;
-            mStartTime = now + delay;
+            mStartTime = now;
         }
         float elapsed = now - Mathf.Max(mLastTime, mStartTime);
         mLastTime = now;
-        if (elapsed < 0f)
-            return;
 
         float step = duration > 0f ? elapsed / duration : 1f;
         mFactor += mForward ? step : -step;
@@ -70,8 +60,7 @@ public abstract class UITweener : MonoBehaviour
     }
 
     /// <summary>
-    /// Goes back to the start of the current direction (0 forwards, 1 in reverse) and applies it;
-    /// the delay counts again on the next run.
+    /// Goes back to the start of the current direction (0 forwards, 1 in reverse) and applies it.
     /// </summary>
     public void ResetToBeginning()
     {

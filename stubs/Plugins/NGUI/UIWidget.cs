@@ -43,8 +43,8 @@ public class UILabel : UIWidget
 
 public class UIBasicSprite : UIWidget
 {
-    public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-    public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+    public enum Type { Simple, Filled }
+    public enum FillDirection { Horizontal, Vertical }
 
     public Type type;
     public FillDirection fillDirection;
