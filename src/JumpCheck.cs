@@ -51,6 +51,7 @@ public class JumpCheck : MonoBehaviour
         if (col.transform.tag == "Segment")
         {
             col.isTrigger = false;
+            _railsColliding.Add(col.transform);
             // JumpMethod must be assigned before any segment is entered, or this call throws.
             JumpMethod(col);
         }
@@ -60,6 +61,7 @@ public class JumpCheck : MonoBehaviour
     {
         if (col.transform.tag == "Segment")
         {
+            _railsColliding.Remove(col.transform);
         }
     }
 }

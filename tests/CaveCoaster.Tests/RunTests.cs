@@ -143,11 +143,13 @@ public class RunTests : GameTest
     public void J4_GemsBagsMinersStarMagnetRocket()
     {
         Run();
+        Land();
         var gem = GemPool.GetGemToSpawn();
         Touch(gem);
         EngineHost.Step();
         EngineHost.Step();
         Assert.Equal("1", Gems.text);
+        Assert.Contains(AudioController.Instance.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "som_pega_diamates");
         Assert.False(gem.gameObject.activeSelf);
         Game.Data.Gems = (int)Controller.GEMS_TO_BIG_GEMS - 1;
         Touch(GemPool.GetGemToSpawn());
