@@ -33,14 +33,17 @@ public class ExitGameModal : MonoBehaviour
 
     public void Yes()
     {
-        m_answer.Invoke(true);
-        tweener.PlayReverse();
-        backgroundImage.PlayReverse();
+        Close(true);
     }
 
     public void No()
     {
-        m_answer.Invoke(false);
+        Close(false);
+    }
+
+    private void Close(bool leave)
+    {
+        m_answer.Invoke(leave);
         tweener.PlayReverse();
         backgroundImage.PlayReverse();
     }

@@ -13,7 +13,7 @@ namespace Services
             server.Start(args.Length > 0 ? int.Parse(args[0]) : 5080);
             Console.WriteLine("Online-services stand-in listening on " + server.BaseUrl);
             Console.WriteLine("Point the game at it with:");
-            Console.WriteLine("VELVETRA_LOCAL_SERVICES=" + server.BaseUrl);
+            Console.WriteLine("export VELVETRA_LOCAL_SERVICES=" + server.BaseUrl);
             Console.WriteLine("Ctrl+C to stop.");
             Thread.Sleep(Timeout.Infinite);
         }

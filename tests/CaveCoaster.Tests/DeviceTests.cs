@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using Analytics;
@@ -15,41 +13,8 @@ using Velvetra.CaveCoaster.Velvetra.Game.CaveCoaster.Assets.Scripts.DeltaDNA;
 using Velvetra.Device.Engine.Unity;
 using Xunit;
 
-/// <summary>
-/// GetIP asks a fixed outside address; the HTTP client's proxy (as HTTP_PROXY would) sends every
-/// outside request of the test run to Address, a closed local port unless a test points it at its
-/// own stand-in of that service. Loopback requests go straight.
-/// </summary>
-sealed class OutsideProxy : IWebProxy
-{
-    public static readonly Uri Closed = new Uri("http://127.0.0.1:9/");
-    public static Uri Address = Closed;
-    public ICredentials Credentials { get; set; }
-    public Uri GetProxy(Uri destination) { return Address; }
-    public bool IsBypassed(Uri host) { return host.IsLoopback; }
-
-    [ModuleInitializer]
-    internal static void Install() { HttpClient.DefaultProxy = new OutsideProxy(); }
-}
-
 public class DeviceTests : GameTest
 {
-    static T Add<T>(string name, Action<T> set = null) where T : MonoBehaviour
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        var script = go.AddComponent<T>();
-        set?.Invoke(script);
-        go.SetActive(true);
-        return script;
-    }
-
-    public override void Dispose()
-    {
-        OutsideProxy.Address = OutsideProxy.Closed;
-        base.Dispose();
-    }
-
     [Fact]
     public void AdsAnalyticsSocialAndDeviceServicesGetWhatTheGameGivesThem()
     {
@@ -58,7 +23,7 @@ public class DeviceTests : GameTest
         Flurry.Instance.Calls.Clear();
         SDK.Instance.Events.Clear();
         var colliders = new[] { new GameObject("Play").AddComponent<BoxCollider>(), new GameObject("Store").AddComponent<BoxCollider>() };
-        var moreGames = Add<ChartboostMoreGames>("MoreGames");
+        var moreGames = Make<ChartboostMoreGames>();
         EngineHost.Step();
         var shownWith = new List<bool>();
         Action<CBLocation> display = l => shownWith.AddRange(Array.ConvertAll(colliders, c => c.enabled));
@@ -75,10 +40,10 @@ public class DeviceTests : GameTest
         Assert.True(colliders[0].enabled);
         EngineHost.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-        Add<HeyZapBehaviour>("HeyZap").ShowAd();
+        Make<HeyZapBehaviour>().ShowAd();
         Assert.Equal(new[] { "start YOUR_HEYZAP_PUBLISHER_ID", "show default" }, HeyzapAds.Calls);
 
-        Add<FlurryManager>("Flurry", f => { f.IphoneKey = "ios-key"; f.AndroidKey = "android-key"; });
+        Make<FlurryManager>(f => { f.IphoneKey = "ios-key"; f.AndroidKey = "android-key"; });
         FlurryManager.Instance.CreateEvent("Run_Results", new Dictionary<string, string> { { "distance", "120" } });
         Assert.Equal(new[] { "Init android-key", "StartSession ios-key android-key", "LogEvent Run_Results distance=120" }, Flurry.Instance.Calls);
 
@@ -98,9 +63,9 @@ public class DeviceTests : GameTest
         Assert.Equal("Gems 3", events[3].Value.Params["transactionName"]);
         Assert.IsType<ProductBuilder>(events[3].Value.Params["productsReceived"]);
 
-        Add<GooglePlaySocial>("GooglePlay");
-        Add<PushNotification>("Push", p => { p.AppID = "app-id"; p.GoogleNumberProject = "1234"; });
-        Add<HideAndroidButtons>("Immersive");
+        Make<GooglePlaySocial>();
+        Make<PushNotification>(p => { p.AppID = "app-id"; p.GoogleNumberProject = "1234"; });
+        Make<HideAndroidButtons>();
         EngineHost.Step();
         Assert.IsType<GooglePlayGames.PlayGamesPlatform>(Social.Active);
         Assert.True(Social.localUser.authenticated);

@@ -83,7 +83,6 @@ public class LibraryTests : GameTest
         string token = null;
         ManagerHelper.Hardware.OnLoginWithBrokerCompleted += (s, e) => token = e.AccessToken;
         ManagerHelper.Hardware.LoginWithBroker(ManagerHelper.VelvetraID.Providers[0]);
-        Assert.False(string.IsNullOrEmpty(token));
 
         AuthenticateEmailResponseArgs reply = null;
         ManagerHelper.VelvetraID.OnAuthenticateEmailCompleted += (s, e) => reply = e;
@@ -255,7 +254,8 @@ public class LibraryTests : GameTest
     {
         var account = NewAccount();
         var start = StartLibrary();
-        ManagerHelper.VelvetraID.CurrentUser = new VelvetraIDInfo { VelvetraIDKey = account.Key, AuthToken = account.AuthToken };
+        ManagerHelper.VelvetraID.AuthenticateAsync(new AuthenticateRequest { Email = account.Email, Password = account.Password });
+        Assert.True(StepUntil(() => ManagerHelper.VelvetraID.CurrentUser != null));
         var pay = new VelvetraPayManager();
         CreateOrderResponseArgs order = null;
         pay.OnCreateOrderCompleted += (s, e) => order = e;

@@ -4,15 +4,7 @@ using Xunit;
 
 public class OldShopTests : GameTest
 {
-    static GameObject Obj(string name, Transform parent = null, Vector3 pos = default(Vector3))
-    {
-        var go = new GameObject(name);
-        go.transform.parent = parent;
-        go.transform.localPosition = pos;
-        return go;
-    }
-
-    static TextMesh Text(string name, Transform parent, string text = "")
+    static TextMesh Text(string name, GameObject parent, string text = "")
     {
         var label = Obj(name, parent).AddComponent<TextMesh>();
         label.text = text;
@@ -25,23 +17,24 @@ public class OldShopTests : GameTest
         Text("Diamonds", null, "500");
         var shop = Obj("Shop");
         shop.AddComponent<CarShopManager>();
-        var pivot = Obj("PivoCarros", shop.transform).transform;
+        var pivot = Obj("PivoCarros", shop);
         Cart("c0", pivot, new Vector3(0, 0, -4), 0, 0, 0);
         Cart("c1", pivot, new Vector3(4, 0, 0), 1, 1, 300);
         Cart("c2", pivot, new Vector3(0, 0, 4), 2, 5, 900);
         return shop;
     }
 
-    static void Cart(string name, Transform pivot, Vector3 pos, int index, int jewel, int cost)
+    static void Cart(string name, GameObject pivot, Vector3 pos, int index, int jewel, int cost)
     {
-        var cart = Obj(name, pivot, pos).AddComponent<CartItem>();
+        var cart = Obj(name, pivot).AddComponent<CartItem>();
+        cart.transform.localPosition = pos;
         cart.CartIndex = index;
         cart.RequiredJewel = jewel;
         cart.UnlockCost = cost;
-        cart.PopUp = Obj("PopUp", cart.transform);
+        cart.PopUp = Obj("PopUp", cart.gameObject);
         foreach (var state in new[] { "btnCartLocked", "btnCartPrice", "Cart", "cartSelected" })
-            Obj(state, cart.transform);
-        Text("cost", cart.transform.Find("btnCartPrice"));
+            Obj(state, cart.gameObject);
+        Text("cost", cart.transform.Find("btnCartPrice").gameObject);
     }
 
     static void Tap(GameObject shop, string message)
@@ -117,25 +110,24 @@ public class OldShopTests : GameTest
 
     static UpgradableItem Item(string name, JewelScript jewel, TextMesh diamonds)
     {
-        var go = Obj(name);
-        go.SetActive(false);
+        var go = Obj(name, null, false);
         var item = go.AddComponent<UpgradableItem>();
         item.ItemName = name;
         item.Values = new[] { 100, 200, 400 };
         item.ChanceToAppear = new[] { 10, 20, 30 };
         item.JewelToUnlock = jewel;
         item.Diamonds = diamonds;
-        item.SpritesToReplace = new[] { Obj("Icon", go.transform) };
+        item.SpritesToReplace = new[] { Obj("Icon", go) };
         item.SpritesToReplace[0].AddComponent<SpriteRenderer>();
-        item._popUp = Obj("PopUp", go.transform);
-        var fade = Obj("FadeGuy", go.transform);
+        item._popUp = Obj("PopUp", go);
+        var fade = Obj("FadeGuy", go);
         fade.AddComponent<FadeGuy>().Duration = 0.5f;
         fade.SetActive(false);
-        Obj("Locked", go.transform);
-        Text("Price", Obj("Unlock", go.transform).transform);
-        var upgrade = Obj("Upgrade", go.transform).transform;
-        Text("Level", Obj("Pivo", upgrade).transform);
-        Text("Price", Obj("Pivo2", upgrade).transform);
+        Obj("Locked", go);
+        Text("Price", Obj("Unlock", go));
+        var upgrade = Obj("Upgrade", go);
+        Text("Level", Obj("Pivo", upgrade));
+        Text("Price", Obj("Pivo2", upgrade));
         var progress = Obj("Progress", upgrade);
         progress.AddComponent<SpriteRenderer>();
         var anim = progress.AddComponent<AnimatedSprite>();
@@ -161,8 +153,8 @@ public class OldShopTests : GameTest
         jewelGo.SetActive(false);
         var jewel = jewelGo.AddComponent<JewelScript>();
         jewel.jewel = JewelsTypes.Ring;
-        jewel.sprite = Obj("Fill", jewelGo.transform).AddComponent<UI2DSprite>();
-        Obj("Reward", jewelGo.transform).AddComponent<UILabel>();
+        jewel.sprite = Obj("Fill", jewelGo).AddComponent<UI2DSprite>();
+        Obj("Reward", jewelGo).AddComponent<UILabel>();
         jewelGo.SetActive(true);
         var diamonds = Text("Diamonds", null, "750");
         PlayerPrefs.SetInt("Pick", 1);
@@ -202,16 +194,17 @@ public class OldShopTests : GameTest
         var diamond = EngineHost.Prefab("Diamond");
         diamond.AddComponent<SpriteRenderer>();
         EngineHost.Register("Prefabs/Diamond", diamond);
-        var sender = Obj("GemSender", null, new Vector3(-3, 0, 0)).AddComponent<GemSender>();
+        var sender = Obj("GemSender").AddComponent<GemSender>();
+        sender.transform.position = new Vector3(-3, 0, 0);
         sender.TimePerGem = 0.2f;
         var box = Obj("MessageBox").AddComponent<MessageBox>();
-        box.title = Obj("Title", box.transform).AddComponent<UILabel>();
-        box.text = Obj("Text", box.transform).AddComponent<UILabel>();
+        box.title = Obj("Title", box.gameObject).AddComponent<UILabel>();
+        box.text = Obj("Text", box.gameObject).AddComponent<UILabel>();
         box.tweener = box.gameObject.AddComponent<TweenAlpha>();
         box.backgroundTweener = box.gameObject.AddComponent<TweenAlpha>();
         PlayerPrefs.SetInt("Rocket", 2);
-        var elementGo = Obj("Element", null, new Vector3(3, 0, 0));
-        elementGo.SetActive(false);
+        var elementGo = Obj("Element", null, false);
+        elementGo.transform.position = new Vector3(3, 0, 0);
         var element = elementGo.AddComponent<UpgradeableElement>();
         element.ItemName = "Rocket";
         element.Values = new[] { 100 };

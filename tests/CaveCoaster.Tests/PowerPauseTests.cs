@@ -6,8 +6,6 @@ using static RunScene;
 
 public class PowerPauseTests : GameTest
 {
-    static void NoErrors() { Assert.Empty(EngineHost.Errors.Select(e => e.ToString())); }
-
     static void Near(float actual, float expected) { Assert.InRange(actual, expected - 0.05f, expected + 0.05f); }
 
     static float Until(Func<bool> condition, float seconds = 30f)

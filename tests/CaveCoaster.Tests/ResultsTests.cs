@@ -12,14 +12,6 @@ public class ResultsTests : GameTest
     GameOverManager results;
     JewelManager jewel;
 
-    static GameObject Obj(string name, GameObject parent = null, bool active = true)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent.transform;
-        go.SetActive(active);
-        return go;
-    }
-
     static UILabel Label(string name, GameObject parent) { return Obj(name, parent).AddComponent<UILabel>(); }
 
     static void Roll(bool low)

@@ -40,8 +40,6 @@ public class RunTests : GameTest
         return n;
     }
 
-    static void NoErrors() { Assert.Empty(EngineHost.Errors.Select(e => e.ToString())); }
-
     [Fact]
     public void J2_CountdownThenDistanceSectorsSpeedAndHud()
     {
@@ -212,7 +210,7 @@ public class RunTests : GameTest
     }
 
     [Fact]
-    public void J5_HitsWreckContinueAndGiveUp()
+    public void J5_HitsWreckContinueThenOfflineTooPoorSkipsTheOffer()
     {
         Run();
         Touch(Item("Start"));
@@ -252,37 +250,32 @@ public class RunTests : GameTest
 
         Game.Data.Life = 3;
         Game.Data.Ropes = 2;
+        EngineHost.Reachability = NetworkReachability.NotReachable;
         Touch(Object.Instantiate(Obstacles.explosivelBarrels));
         EngineHost.Step();
         Die();
-        Assert.Equal("6", PriceLabel.text);
-        Continue.GiveUp();
+        Assert.Equal("0", PriceLabel.text);
         Assert.Equal(1, PlayerPrefs.GetInt("UserTimesRunned"));
         Assert.Equal(2, PlayerPrefs.GetInt("UserRopes"));
         Assert.Equal(Game.Data.Distance, PlayerPrefs.GetFloat("UserDistance"));
         Assert.Equal((int)Game.Data.Distance, Controller.GetHighScore());
-        EngineHost.Run(Controller.DEATH_DELAY - 0.1f);
-        Assert.NotEqual("GameOver", Application.loadedLevelName);
-        EngineHost.Run(0.2f);
+        EngineHost.Run(Controller.DEATH_DELAY);
         Assert.Equal("GameOver", Application.loadedLevelName);
         NoErrors();
     }
 
     [Fact]
-    public void J5_FallingDiesAndOfflineTooPoorSkipsTheOffer()
+    public void J5_FallingDiesAndDecliningEndsTheRun()
     {
         Run();
         Touch(End);
         Die();
         Assert.Null(Cart.GetComponent<MinecarScript>());
         Assert.Equal("0", PriceLabel.text);
-        Continue.Continue();
-        EngineHost.Run(2.1f);
-        EngineHost.Reachability = NetworkReachability.NotReachable;
-        Touch(End);
-        Die();
-        Assert.Equal("0", PriceLabel.text);
-        EngineHost.Run(Controller.DEATH_DELAY);
+        Continue.GiveUp();
+        EngineHost.Run(Controller.DEATH_DELAY - 0.1f);
+        Assert.NotEqual("GameOver", Application.loadedLevelName);
+        EngineHost.Run(0.2f);
         Assert.Equal("GameOver", Application.loadedLevelName);
         NoErrors();
     }
@@ -315,6 +308,39 @@ public class RunTests : GameTest
         Assert.Equal(2, Drain(BagPool.GetBigGemToSpawn));
         Assert.Equal(2, Drain(MinerPool.GetMiner));
         Assert.Equal(2, Drain(RopePool.GetRopeToSpawn));
+        NoErrors();
+    }
+
+    static int Taken(MonoBehaviour pool)
+    {
+        int n = 0;
+        for (int i = 0; i < pool.transform.childCount; i++)
+            if (pool.transform.GetChild(i).position.x > LeftLimit.position.x) n++;
+        return n;
+    }
+
+    static bool Spawned(GameObject obstacle) { return GameObject.Find(obstacle.name + "(Clone)") != null; }
+
+    [Fact]
+    public void J6_EachSectorsTableAddsItsItems()
+    {
+        Run();
+        Game.Data.Life = 1;
+        var spawner = RailGroups[0].GetComponent<ItemSpawner>();
+        var slots = spawner.GetComponentsInChildren<ItemPlaceHolder>();
+        Random.seed = 7;
+        foreach (int sector in new[] { 0, 1, 3 })
+        {
+            Game.Data.Sector = sector;
+            for (int i = 0; i < 100; i++)
+            {
+                foreach (var slot in slots) slot.Used = false;
+                spawner.Spawn();
+            }
+            Assert.True(Taken(GemPool) > 0 && Taken(BagPool) > 0 && Spawned(Obstacles.toolsBarrels));
+            Assert.Equal(sector > 0, Taken(RopePool) > 0 && Taken(MinerPool) > 0 && Spawned(Obstacles.wreckedCart));
+            Assert.Equal(sector > 2, Spawned(Obstacles.explosivelBarrels));
+        }
         NoErrors();
     }
 }

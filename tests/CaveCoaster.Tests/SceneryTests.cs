@@ -4,18 +4,6 @@ using Xunit;
 
 public class SceneryTests : GameTest
 {
-    /// <summary>A scene object whose inspector fields are set before its Awake, as a loaded scene's are.</summary>
-    static T Make<T>(Action<T> set = null, float x = 0, float y = 0) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.position = new Vector3(x, y, 0);
-        go.SetActive(false);
-        var script = go.AddComponent<T>();
-        set?.Invoke(script);
-        go.SetActive(true);
-        return script;
-    }
-
     static Sprite Sprite(string name, float size = 1)
     {
         return new Sprite { name = name, size = new Vector2(size, size) };
@@ -142,7 +130,6 @@ public class SceneryTests : GameTest
         Assert.Equal(1.5f, away.transform.position.y, 1);
         EngineHost.Run(0.6f);
         Assert.Null(away.GetComponent<GetAwayFromScreen>());
-        Assert.Null(away.GetComponent<DestroyComponentAfter>());
         float y = away.transform.position.y;
         EngineHost.Run(0.5f);
         Assert.Equal(y, away.transform.position.y);

@@ -20,17 +20,9 @@ public class StoreTests : GameTest
         scene.SetActive(false);
     }
 
-    GameObject Obj(string name, GameObject parent = null, bool active = true)
-    {
-        var go = new GameObject(name);
-        go.transform.parent = (parent ?? scene).transform;
-        go.SetActive(active);
-        return go;
-    }
-
     T Add<T>(string name, GameObject parent = null) where T : Component
     {
-        return Obj(name, parent).AddComponent<T>();
+        return Obj(name, parent ?? scene).AddComponent<T>();
     }
 
     UILabel Label(string name)
@@ -53,16 +45,16 @@ public class StoreTests : GameTest
         back.backButtonList = new List<EventDelegate>();
         back.backButtonPressed = new EventDelegate(() => defaults++);
         var st = Add<StoreTransitionsManager>("Transitions");
-        st.menu = Obj("Menu");
-        st.store = Obj("BuyGems");
+        st.menu = Obj("Menu", scene);
+        st.store = Obj("BuyGems", scene);
         st.store.AddComponent<UIPanel>().alpha = 0f;
         Tween(st.store);
         Obj("btnGetMoreGems", st.store);
-        st.popup = Obj("Popup", null, false);
-        st._PnlUpgrade = Obj("PnlUpgrade");
-        st.storeCart = Obj("PnlCart", null, false);
-        st.storeJewel = Obj("PnlJewel", null, false);
-        st._tweener = Tween(Obj("Intro"), true);
+        st.popup = Obj("Popup", scene, false);
+        st._PnlUpgrade = Obj("PnlUpgrade", scene);
+        st.storeCart = Obj("PnlCart", scene, false);
+        st.storeJewel = Obj("PnlJewel", scene, false);
+        st._tweener = Tween(Obj("Intro", scene), true);
         st.carsStoreTweener = Tween(st.storeCart);
         st.jewelStoreTweener = Tween(st.storeJewel);
         return st;
@@ -224,7 +216,7 @@ public class StoreTests : GameTest
         box.lblCost = Label("Cost");
         box.element = Add<UI2DSprite>("Element");
         box.tweener = Tween(box.gameObject);
-        box.backgroundImage = Tween(Obj("Background"));
+        box.backgroundImage = Tween(Obj("Background", scene));
         scene.SetActive(true);
         EngineHost.Step();
 
@@ -271,7 +263,7 @@ public class StoreTests : GameTest
         box.title = Label("Title");
         box.text = Label("Text");
         box.tweener = Tween(box.gameObject);
-        box.backgroundTweener = Tween(Obj("Background"));
+        box.backgroundTweener = Tween(Obj("Background", scene));
         Add<PurchaseManager>("Purchases");
         var fortumo = Add<FortumoPayment>("Fortumo");
         var buy = Add<BuyGemsManager>("BuyGems");
@@ -399,10 +391,10 @@ public class StoreTests : GameTest
         redeem.RedeemController = redeem.gameObject.AddComponent<RedeemController>();
         redeem.RedeemController.Codes = new[] { "CAVE800" };
         redeem.Input = Add<UIInput>("Input");
-        redeem.ReedemTitle = Obj("Title", null, false);
-        redeem.ReedemWrong = Obj("Wrong", null, false);
-        redeem.ReedemWrongUsed = Obj("Used", null, false);
-        redeem.ReedemCorrect = Obj("Correct", null, false);
+        redeem.ReedemTitle = Obj("Title", scene, false);
+        redeem.ReedemWrong = Obj("Wrong", scene, false);
+        redeem.ReedemWrongUsed = Obj("Used", scene, false);
+        redeem.ReedemCorrect = Obj("Correct", scene, false);
         redeem.Audio = redeem.missaocomprida = redeem.wrong = new AudioClip();
         scene.SetActive(true);
         EngineHost.Step();

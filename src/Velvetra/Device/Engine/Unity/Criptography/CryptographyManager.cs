@@ -15,7 +15,10 @@ namespace Velvetra.Device.Engine.Unity.Criptography
 
 		public CryptographyManager(string secret)
 		{
-			_key = SHA256.HashData(Encoding.UTF8.GetBytes(secret));
+			using (SHA256 sha = SHA256.Create())
+			{
+				_key = sha.ComputeHash(Encoding.UTF8.GetBytes(secret));
+			}
 		}
 
 		public string EncryptString(string text)
@@ -23,7 +26,13 @@ namespace Velvetra.Device.Engine.Unity.Criptography
 			using (Aes aes = Aes.Create())
 			{
 				aes.Key = _key;
-				byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV);
+				aes.GenerateIV();
+				byte[] plain = Encoding.UTF8.GetBytes(text);
+				byte[] cipher;
+				using (ICryptoTransform encryptor = aes.CreateEncryptor())
+				{
+					cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+				}
 				byte[] result = new byte[aes.IV.Length + cipher.Length];
 				aes.IV.CopyTo(result, 0);
 				cipher.CopyTo(result, aes.IV.Length);
@@ -38,13 +47,23 @@ namespace Velvetra.Device.Engine.Unity.Criptography
 			{
 				aes.Key = _key;
 				int ivLength = aes.BlockSize / 8;
-				return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(ivLength), data.AsSpan(0, ivLength)));
+				byte[] iv = new byte[ivLength];
+				Array.Copy(data, iv, ivLength);
+				aes.IV = iv;
+				using (ICryptoTransform decryptor = aes.CreateDecryptor())
+				{
+					return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, ivLength, data.Length - ivLength));
+				}
 			}
 		}
 
 		public string ComputeMD5(string str)
 		{
-			return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(str))).ToLowerInvariant();
+			using (MD5 md5 = MD5.Create())
+			{
+				byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
+				return BitConverter.ToString(hash).Replace("-", string.Empty).ToLowerInvariant();
+			}
 		}
 	}
 }
