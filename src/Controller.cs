@@ -306,7 +306,7 @@ public class Controller : MonoBehaviour
         {
             Player.JewelsStatus[jewel] = PlayerPrefs.GetInt("JewelStatus" + jewel);
         }
-        Player.CurrentJewel = (JewelsTypes)PlayerPrefs.GetInt("CurrentJewel");
+        Player.CurrentJewel = (JewelsTypes)PlayerPrefs.GetInt("JewelManagerIndex");
     }
 
     public void SaveJewelStatus(JewelsTypes jewel, int gems)
@@ -317,7 +317,7 @@ public class Controller : MonoBehaviour
 
     public void SaveCurrentJewel()
     {
-        PlayerPrefs.SetInt("CurrentJewel", (int)Player.CurrentJewel);
+        PlayerPrefs.SetInt("JewelManagerIndex", (int)Player.CurrentJewel);
         PlayerPrefs.Save();
     }
     #endregion

@@ -31,6 +31,8 @@ public class JewelScript : MonoBehaviour
         else
         {
             s = "Progress";
+            // Stage 1 while the jewel fills, 2 once it is complete.
+            m_stage = jewelStatus >= Controller.Jewels[jewel] ? 2 : 1;
             sprite.gameObject.SetActive(true);
             sprite.type = UIBasicSprite.Type.Filled;
             sprite.fillDirection = UIBasicSprite.FillDirection.Vertical;
@@ -42,7 +44,7 @@ public class JewelScript : MonoBehaviour
     }
 
     /// <summary>
-    /// True only when m_stage is 2; Awake sets it to 0.
+    /// True only when m_stage is 2, i.e. the jewel is complete.
     /// </summary>
     public bool Unlocked()
     {

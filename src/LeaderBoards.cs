@@ -164,8 +164,8 @@ public class LeaderBoards : MonoBehaviour
     void _ssManager_OnGetRankCompleted(bool sucess, List<ScoreItem> scoreItens)
     {
         WWFriends.alpha = 1f;
-        // Assumes a current user; reached only after a submit or Show while logged in.
-        MyName.text = VelvetraID.CurrentUser.Name;
+        // Falls back to the localized "Me" when not logged in, as after a failed login.
+        MyName.text = (VelvetraID.CurrentUser != null ? VelvetraID.CurrentUser.Name : null) ?? Localization.Get("Me");
         TopPlayersLabel.SetActive(true);
         ScrollView.GetComponent<UIPanel>().alpha = 1;
         m_scoreManager.OnGetRankCompleted -= _ssManager_OnGetRankCompleted;

@@ -168,13 +168,13 @@ public class MissionBehaviour : MonoBehaviour
                 }
                 break;
             case Controller.MissionsID.GuysPicked:
-                m.Data = Player.Data == null ? Data.GuysPicked : Player.Data.GuysPicked;
+                m.Data = Data.GuysPicked;
                 break;
             case Controller.MissionsID.MetersFullCart:
-                m.Data = (int)(Player.Data == null ? Data.MetersFullCart : Player.Data.MetersFullCart);
+                m.Data = (int)Data.MetersFullCart;
                 break;
             case Controller.MissionsID.DeathBetween:
-                m.Data = (int)(Player.Data == null ? Data.Distance : Player.Data.Distance);
+                m.Data = (int)Data.Distance;
                 break;
         }
 

@@ -57,13 +57,15 @@ public class PauseControl : MonoBehaviour
     public void BackToMenu()
     {
         // The level only changes when the modal reports a yes; Resume runs first so audio is back to
-        // normal in the menu, and time is unfrozen after the countdown it starts.
+        // normal in the menu, and time is unfrozen after the countdown it starts. The power-ups end
+        // with the run, as in GameManager.GameOver.
         ExitGameModal.instance.Show( (bool e) => 
             {
                 if(e)
                 {
                     Resume();
                     Time.timeScale = 1;
+                    Controller.ROCKET_MODE = Controller.INDESTRUCTIBLE = Controller.MAGNETIC_ACTIVE = false;
                     Application.LoadLevel("Menu");
                 }
             });

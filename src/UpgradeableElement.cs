@@ -37,7 +37,8 @@ public class UpgradeableElement : MonoBehaviour {
             case State.unlock:
                 break;
             case State.upgrade:
-                if ((_time += Time.deltaTime) > 2)
+                // Sending starts once per hold, so gems leave one per TimePerGem.
+                if ((_time += Time.deltaTime) > 2 && !_gemSender.Sending)
                 {
                     _gemSender.Target = gameObject.transform;
                     _gemSender.StartSending();

@@ -20,6 +20,8 @@ public class LeaderBoardTests : GameTest
     void StartGame()
     {
         login = LibraryTests.StartLibrary().gameObject.AddComponent<VelvetraLoginManager>();
+        login.EmailInput = new GameObject("Email").AddComponent<UIInput>();
+        login.PasswordInput = new GameObject("Password").AddComponent<UIInput>();
     }
 
     static ServicesServer.Account Scored(string name, int score)
@@ -36,8 +38,8 @@ public class LeaderBoardTests : GameTest
     {
         VelvetraLoginArgs result = null;
         login.OnLoginCompleted += a => result = a;
-        login.Email = account.Email;
-        login.Password = account.Password;
+        login.EmailInput.value = account.Email;
+        login.PasswordInput.value = account.Password;
         login.LoginWithVelvetraID();
         Assert.True(StepUntil(() => result != null));
         Assert.True(result.UserLogged);
@@ -154,6 +156,25 @@ public class LeaderBoardTests : GameTest
         Assert.False(screen.LogIn.activeSelf);
         Assert.Equal(new[] { user.UserName, (top + 40).ToString(), "1" }, Row(0));
         Assert.Equal(new[] { "Ada", (top + 30).ToString(), "2" }, Row(1));
+        Assert.Empty(EngineHost.Errors);
+    }
+
+    [Fact]
+    public void AWrongPasswordInThePopUpStillFillsTheRowsWithThePlayerAsMe()
+    {
+        int top = Top();
+        StartGame();
+        var account = Scored("Ada", top + 30);
+        OpenScreen();
+        EngineHost.Run(0.5f);
+        login.EmailInput.value = account.Email;
+        login.PasswordInput.value = "wrong";
+        screen.LogInEvritroID();
+        Assert.True(StepUntil(() => screen.TopPlayersLabel.activeSelf));
+        Assert.Null(ManagerHelper.VelvetraID.CurrentUser);
+        Assert.True(screen.loginFacebookButton.activeSelf && screen.LogIn.activeSelf);
+        Assert.Equal(Localization.Get("Me"), screen.MyName.text);
+        Assert.Equal(new[] { "Ada", (top + 30).ToString(), "1" }, Row(0));
         Assert.Empty(EngineHost.Errors);
     }
 

@@ -55,7 +55,9 @@ public class OldShopTests : GameTest
     [Fact]
     public void CartShopTurnsBuysSelectsAndLeaves()
     {
-        PlayerPrefs.SetInt("JewelManagerIndex", 2);
+        new GameObject("Controller").AddComponent<Controller>();
+        Player.CurrentJewel = JewelsTypes.Earring;
+        Controller.Instance.SaveCurrentJewel();
         PlayerPrefs.SetInt("c0Cart", 1);
         var shop = Shop();
         var pivot = shop.transform.Find("PivoCarros");
@@ -149,13 +151,19 @@ public class OldShopTests : GameTest
         var controller = new GameObject("Controller");
         controller.AddComponent<Controller>();
         controller.AddComponent<SoundManager>();
-        var jewelGo = Obj("Jewel");
-        jewelGo.SetActive(false);
-        var jewel = jewelGo.AddComponent<JewelScript>();
-        jewel.jewel = JewelsTypes.Ring;
-        jewel.sprite = Obj("Fill", jewelGo).AddComponent<UI2DSprite>();
-        Obj("Reward", jewelGo).AddComponent<UILabel>();
-        jewelGo.SetActive(true);
+        JewelScript Jewel(JewelsTypes type)
+        {
+            var go = Obj(type.ToString(), null, false);
+            var script = go.AddComponent<JewelScript>();
+            script.jewel = type;
+            script.sprite = Obj("Fill", go).AddComponent<UI2DSprite>();
+            Obj("Reward", go).AddComponent<UILabel>();
+            go.SetActive(true);
+            return script;
+        }
+        var jewel = Jewel(JewelsTypes.Ring);
+        Player.JewelsStatus[JewelsTypes.Brooch] = Controller.Jewels[JewelsTypes.Brooch];
+        var complete = Jewel(JewelsTypes.Brooch);
         var diamonds = Text("Diamonds", null, "750");
         PlayerPrefs.SetInt("Pick", 1);
         PlayerPrefs.SetInt("Shield", 2);
@@ -164,11 +172,14 @@ public class OldShopTests : GameTest
         var locked = Item("Magnet", jewel, diamonds);
         var unlock = Item("Pick", jewel, diamonds);
         var upgrade = Item("Shield", jewel, diamonds);
+        var unlocked = Item("Turbo", complete, diamonds);
         EngineHost.Step();
 
-        Assert.Equal("+" + Controller.BigGemReward[JewelsTypes.Ring], jewelGo.GetComponentInChildren<UILabel>().text);
+        Assert.Equal("+" + Controller.BigGemReward[JewelsTypes.Ring], jewel.GetComponentInChildren<UILabel>().text);
         Assert.True(locked.transform.Find("Locked").gameObject.activeSelf);
         Assert.False(locked.transform.Find("Unlock").gameObject.activeSelf);
+        Assert.True(unlocked.transform.Find("Unlock").gameObject.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("Turbo"));
         Assert.True(unlock.transform.Find("Unlock").gameObject.activeSelf);
         Assert.Equal("100", Label(unlock, "Unlock/Price"));
         Assert.True(upgrade.transform.Find("Upgrade").gameObject.activeSelf);
@@ -217,7 +228,7 @@ public class OldShopTests : GameTest
             EngineHost.Step();
         }
         var gems = Object.FindObjectsOfType<MoveTo>();
-        Assert.NotEmpty(gems);
+        Assert.InRange(gems.Length, 2, 3);
         Assert.All(gems, g => Assert.Equal(elementGo.transform, g.Target));
         element.ReleaseUpgrade();
         Assert.NotEqual("How to upgrade", box.title.text);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Velvetra.Game.CaveCoasterScore;
 using static RunScene;
 
 public class PowerPauseTests : GameTest
@@ -144,16 +145,20 @@ public class PowerPauseTests : GameTest
         return pc;
     }
 
-    static string Gems()
+    static string Preview(MissionsTypes type)
     {
-        var mb = UnityEngine.Object.FindObjectsOfType<MissionBehaviour>().Single(b => b.Mission.Type == MissionsTypes.Diamonds);
+        var mb = UnityEngine.Object.FindObjectsOfType<MissionBehaviour>().Single(b => b.Mission.Type == type);
         return mb.lblDesc.text;
     }
 
     [Fact]
     public void J8_PauseFreezesShowsMenuResumesQuitsAndTogglesSound()
     {
+        PlayerPrefs.SetString("FirstTime", "OK");
+        foreach (int id in new[] { 1, 4, 5 }) PlayerPrefs.SetString("Mission:" + id, "1:0:True");
+        Player.Data = new StageData { GuysPicked = 2 };
         Build();
+        var sm = Specials();
         var pc = Pause(out var modal);
         EngineHost.Step();
         Game.StartGame();
@@ -171,7 +176,8 @@ public class PowerPauseTests : GameTest
         Assert.True(PauseMenu.activeSelf);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(GameManager.GameState.pause, Game.State);
-        Assert.Equal("Collect gems: 3/100", Gems());
+        Assert.Equal("Collect gems: 3/100", Preview(MissionsTypes.Diamonds));
+        Assert.Equal("Pick up miners in one run: 0/3", Preview(MissionsTypes.GuysPicked));
         Assert.Equal("SOUND:ON", pc.sounds.text);
         float d = Game.Data.Distance;
         EngineHost.Run(1f);
@@ -202,18 +208,22 @@ public class PowerPauseTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.True(Game.Data.Distance > d);
 
+        sm.OnMagneticClick(); sm.OnShieldClick();
+        EngineHost.Step();
+        Assert.True(Controller.MAGNETIC_ACTIVE && Controller.INDESTRUCTIBLE);
         for (int i = 0; i < 2; i++) Game.AddDiamont();
         EngineHost.Focus(false);
         EngineHost.Step();
         Assert.True(PauseMenu.activeSelf);
         Assert.Equal(0f, Time.timeScale);
-        Assert.Equal("Collect gems: 5/100", Gems());
+        Assert.Equal("Collect gems: 5/100", Preview(MissionsTypes.Diamonds));
 
         pc.BackToMenu();
         modal.Yes();
         EngineHost.Step();
         Assert.Equal("Menu", Application.loadedLevelName);
         Assert.Equal(1f, Time.timeScale);
+        Assert.False(Controller.MAGNETIC_ACTIVE || Controller.INDESTRUCTIBLE);
         NoErrors();
     }
 

@@ -107,14 +107,14 @@ public class ResultsTests : GameTest
         results.NextClick();
         Assert.Equal(new[] { Controller.GOOGLE_PLAY_BOARD_ID }, play.LeaderboardsShown);
         results.MoveToStore();
-        Assert.Equal(1, PlayerPrefs.GetInt("CurrentJewel"));
+        Assert.Equal(1, PlayerPrefs.GetInt("JewelManagerIndex"));
         Assert.Equal("Store", Application.loadedLevelName);
 
         // Without the low roll, and once ads are removed even with it, no interstitial shows.
         HeyzapAds.Calls.Clear();
         Results(0, false);
         Controller.RemoveAds();
-        PlayerPrefs.SetInt("CurrentJewel", (int)JewelsTypes.Kron);
+        PlayerPrefs.SetInt("JewelManagerIndex", (int)JewelsTypes.Kron);
         PlayerPrefs.SetInt("JewelStatusKron", 1490);
         Results(25, true);
         Assert.DoesNotContain("show default", HeyzapAds.Calls);

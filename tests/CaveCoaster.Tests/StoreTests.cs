@@ -283,7 +283,7 @@ public class StoreTests : GameTest
         {
             var medium = Pack(IAPSkus.Itens.gem_tier_02);
             EngineHost.Step();
-            Assert.EndsWith(" R$8.99", medium.lblText.text);
+            Assert.Equal("300 gemas por R$8.99", medium.lblText.text);
         }
         finally
         {

@@ -15,10 +15,10 @@ namespace Velvetra.Game.Engine.Unity.Plugin
 		public event LoginCompleted OnLoginCompleted;
 
 		/// <summary>
-		/// The account LoginWithVelvetraID signs in with, as typed in the login pop-up.
+		/// The login pop-up's inputs: LoginWithVelvetraID signs in with what is typed in them.
 		/// </summary>
-		public string Email;
-		public string Password;
+		public UIInput EmailInput;
+		public UIInput PasswordInput;
 
 		/// <summary>
 		/// Uses the Facebook provider (type code 1) of the usage report's Providers.
@@ -38,7 +38,7 @@ namespace Velvetra.Game.Engine.Unity.Plugin
 		public void LoginWithVelvetraID()
 		{
 			ListenToVelvetraID();
-			ManagerHelper.VelvetraID.AuthenticateAsync(new AuthenticateRequest { Email = Email, Password = Password });
+			ManagerHelper.VelvetraID.AuthenticateAsync(new AuthenticateRequest { Email = EmailInput.value, Password = PasswordInput.value });
 		}
 
 		void Hardware_OnLoginWithBrokerCompleted(object sender, NativeLoginCompletedArgs e)
