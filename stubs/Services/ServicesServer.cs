@@ -2,7 +2,8 @@
 // through src/Velvetra/Device/Engine/Constants.cs (sign-in, accounts, feedback, usage report,
 // pre-auth tokens, score, ads, pay). A plain in-memory HTTP server on 127.0.0.1: form-urlencoded
 // POST in, JSON out with the fields the library reads. Paths match "/v{any version}/...".
-// Pay confirmations answer unpaid unless a test sets Paid.
+// Pay confirmations answer unpaid. A pre-auth token's page (/preauth, token, email and password)
+// signs that account in on it.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -37,8 +38,6 @@ namespace Services
             public int Amount, PayTypeCode;
         }
 
-        /// <summary>confirmorder answers paid (ReturnCode 0) only while this is true.</summary>
-        public bool Paid;
         public string BaseUrl { get; private set; }
 
         // What the server holds; public so a test can look.
@@ -113,7 +112,9 @@ namespace Services
                     if (api.Success)
                         reply = Api(api.Groups[2].Value.ToLowerInvariant(), api.Groups[1].Value, form);
                     else if (path.StartsWith("/pay/") && Orders.Any(o => o.Key == path.Substring(5)))
-                        reply = BaseUrl + path + "/done?paid=" + (Paid ? "true" : "false");
+                        reply = BaseUrl + path + "/done?paid=false";
+                    else if (path == "/preauth")
+                        reply = PreAuthPage(form);
                 }
                 if (reply == null)
                 {
@@ -329,7 +330,7 @@ namespace Services
             return reply;
         }
 
-        // ---- pre-auth tokens: pending until AuthorizePreAuth signs an account in on them ----
+        // ---- pre-auth tokens: pending until an account signs in on the token's page ----
 
         private object GetPreAuthToken(string version)
         {
@@ -360,17 +361,15 @@ namespace Services
             return reply;
         }
 
-        /// <summary>Signs the account in on a pending pre-auth token; false when unknown or wrong.</summary>
-        public bool AuthorizePreAuth(string token, string email, string password)
+        /// <summary>The token's page: signs the account in on the token and says whether it did.</summary>
+        private string PreAuthPage(NameValueCollection f)
         {
-            lock (_lock)
-            {
-                Account account = FindByEmail(email);
-                if (token == null || !_preAuth.ContainsKey(token) || account == null || account.Password != password)
-                    return false;
-                _preAuth[token] = account.Key;
-                return true;
-            }
+            string token = f["token"];
+            Account account = FindByEmail(f["email"]);
+            if (token == null || !_preAuth.ContainsKey(token) || account == null || account.Password != f["password"])
+                return "Not signed in: unknown token, e-mail or password";
+            _preAuth[token] = account.Key;
+            return "Signed in";
         }
 
         // ---- score ----
@@ -467,7 +466,7 @@ namespace Services
             if (account == null || order == null || order.AccountKey != account.Key)
                 return Reply("ReturnCode", account == null ? NotAuthorized : NotFound, "Unknown order");
             order.SignedRequest = f["signedRequest"];
-            return Paid ? Reply("ReturnCode", Success, "Paid") : Reply("ReturnCode", NotPaid, "Not paid");
+            return Reply("ReturnCode", NotPaid, "Not paid");
         }
 
         private static Dictionary<string, string> ToDictionary(NameValueCollection f)

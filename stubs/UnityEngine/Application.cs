@@ -37,11 +37,9 @@ namespace UnityEngine
         }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
-        /// <summary>Every URL given to OpenURL, in order.</summary>
-        public static readonly List<string> OpenedURLs = new List<string>();
-        public static bool quitRequested { get; internal set; }
-        public static void OpenURL(string url) { OpenedURLs.Add(url); }
-        public static void Quit() { quitRequested = true; }
+        /// <summary>No device: OpenURL and Quit do nothing.</summary>
+        public static void OpenURL(string url) { }
+        public static void Quit() { }
 
         /// <summary>Unloads the scene's objects (not DontDestroyOnLoad ones), then sets loadedLevelName and calls
         /// EngineHost.SceneLoader; during a frame this happens at the frame's end, otherwise at once.</summary>
@@ -250,13 +248,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No device: the movie and the vibration are only counted.</summary>
+    /// <summary>No device: the movie is only recorded and Vibrate does nothing.</summary>
     public static class Handheld
     {
         public static readonly List<string> MoviesPlayed = new List<string>();
-        public static int Vibrations { get; private set; }
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { MoviesPlayed.Add(path); return true; }
-        public static void Vibrate() { Vibrations++; }
-        internal static void Reset() { MoviesPlayed.Clear(); Vibrations = 0; }
+        public static void Vibrate() { }
+        internal static void Reset() { MoviesPlayed.Clear(); }
     }
 }

@@ -40,7 +40,6 @@ namespace UnityEngine
             Input.Reset();
             Random.seed = 0;
             Application.loadedLevelName = "";
-            Application.OpenedURLs.Clear(); Application.quitRequested = false;
             SceneLoader = null;
             Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Language = SystemLanguage.English;
@@ -66,9 +65,8 @@ namespace UnityEngine
             foreach (var c in target.comps.OfType<MonoBehaviour>().ToArray()) Engine.Call(c, message, arg);
         }
 
-        /// <summary>OnApplicationFocus/OnApplicationPause to every active script.</summary>
+        /// <summary>OnApplicationFocus to every active script.</summary>
         public static void Focus(bool focus) { Engine.CallAll("OnApplicationFocus", focus); }
-        public static void Pause(bool pause) { Engine.CallAll("OnApplicationPause", pause); }
 
         // Input for the next frame.
         public static void MouseDown(int button = 0) { Input.Press("mouse" + button); }

@@ -187,7 +187,9 @@ public class LibraryTests : GameTest
         Assert.Equal(ServicesServer.Pending, (int)statuses[0].IdReturnCode);
         Assert.False(File.Exists(Saved("auth.evritro")));
 
-        Assert.True(Server.AuthorizePreAuth(token.PreAuthToken, account.Email, account.Password));
+        var signIn = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { { "email", account.Email }, { "password", account.Password } });
+        using (var page = new System.Net.Http.HttpClient())
+            Assert.Equal("Signed in", page.PostAsync(token.ULR, signIn).Result.Content.ReadAsStringAsync().Result);
         statuses.Clear();
         status.GetStatus(token.PreAuthToken);
         Assert.True(StepUntil(() => statuses.Count > 0));

@@ -306,7 +306,14 @@ public class StoreTests : GameTest
         Assert.False(PlayerPrefs.HasKey("RemoveAds"));
         box.OnClick();
         OpenIAB.PaidSkus.Add("gem_tier_02");
-        buy.MediumPackClick();
+        try
+        {
+            buy.MediumPackClick();
+        }
+        finally
+        {
+            OpenIAB.PaidSkus.Remove("gem_tier_02");
+        }
         Assert.Equal(330, PlayerPrefs.GetInt("UserBigGems"));
         Assert.Equal("Done", PlayerPrefs.GetString("RemoveAds"));
 
@@ -317,7 +324,6 @@ public class StoreTests : GameTest
         Assert.Equal(330, Player.LoadedData.BigGems);
         box.OnClick();
         Assert.Equal(380, PlayerPrefs.GetInt("UserBigGems"));
-        MpUtils.PaidAnswer = new PaymentResponse { billingStatus = MessageStatus.Failed };
         buy.BuyWithCredits();
         EngineHost.Step();
         Assert.Equal("Purchase failed", box.title.text);

@@ -1,5 +1,5 @@
 // Stand-in for the deltaDNA SDK (namespace DeltaDNA: SDK, EventBuilder, ProductBuilder): the
-// builders collect the parameters and RecordEvent keeps each event.
+// event builder collects the parameters and RecordEvent keeps each event.
 using System.Collections.Generic;
 
 namespace DeltaDNA
@@ -33,29 +33,18 @@ namespace DeltaDNA
     /// </summary>
     public class ProductBuilder
     {
-        public readonly Dictionary<string, object> Products = new Dictionary<string, object>();
-
         public ProductBuilder AddItem(string name, string type, int amount)
         {
-            return AddTo("items", new Dictionary<string, object> { { "itemName", name }, { "itemType", type }, { "itemAmount", amount } });
+            return this;
         }
 
         public ProductBuilder AddVirtualCurrency(string name, string type, int amount)
         {
-            return AddTo("virtualCurrencies", new Dictionary<string, object> { { "virtualCurrencyName", name }, { "virtualCurrencyType", type }, { "virtualCurrencyAmount", amount } });
+            return this;
         }
 
         public ProductBuilder AddRealCurrency(string type, int amount)
         {
-            Products["realCurrency"] = new Dictionary<string, object> { { "realCurrencyType", type }, { "realCurrencyAmount", amount } };
-            return this;
-        }
-
-        private ProductBuilder AddTo(string list, Dictionary<string, object> entry)
-        {
-            if (!Products.ContainsKey(list))
-                Products[list] = new List<Dictionary<string, object>>();
-            ((List<Dictionary<string, object>>)Products[list]).Add(entry);
             return this;
         }
     }

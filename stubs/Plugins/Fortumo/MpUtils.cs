@@ -1,7 +1,7 @@
 // Stand-in for the Fortumo SDK (namespace mp: MpUtils, PaymentRequest, PaymentResponse). Its
 // ProductType and MessageStatus enums are the game's own src/mp files, which this assembly can't
-// see, so the fields of those types are held as System.Enum. Nothing is paid: a payment gets an
-// answer only when a test has set PaidAnswer, and that answer is then broadcast once.
+// see, so the fields of those types are held as System.Enum. Nothing is paid: a payment's answer,
+// broadcast once, is MessageStatus.Failed unless a test has set PaidAnswer.
 using System;
 
 namespace mp
@@ -30,7 +30,6 @@ namespace mp
     {
         /// <summary>The answer to the next payment; set by a test.</summary>
         public static PaymentResponse PaidAnswer;
-        public static PaymentRequest LastRequest;
         public static string BroadcastPermission;
 
         private static long lastId;
@@ -44,12 +43,18 @@ namespace mp
 
         public static void MakePayment(PaymentRequest request)
         {
-            LastRequest = request;
-            if (PaidAnswer == null || BroadcastPermission == null)
+            if (BroadcastPermission == null)
                 return;
-            answer = PaidAnswer;
+            answer = PaidAnswer ?? Unpaid(request);
             PaidAnswer = null;
             broadcastId = ++lastId;
+        }
+
+        /// <summary>A Failed answer; MessageStatus is found beside the request's ProductType.</summary>
+        private static PaymentResponse Unpaid(PaymentRequest request)
+        {
+            Type status = request.productType.GetType().Assembly.GetType("mp.MessageStatus");
+            return new PaymentResponse { billingStatus = (Enum)Enum.Parse(status, "Failed"), productName = request.productName };
         }
 
         /// <summary>

@@ -7,13 +7,10 @@ public static class GameThrive
 
     public static string AppId;
     public static string GoogleProjectNumber;
-    /// <summary>Called for each incoming notification (none arrive without a device).</summary>
-    public static NotificationReceived Handler;
 
     public static void Init(string appId, string googleProjectNumber, NotificationReceived handler)
     {
         AppId = appId;
         GoogleProjectNumber = googleProjectNumber;
-        Handler = handler;
     }
 }

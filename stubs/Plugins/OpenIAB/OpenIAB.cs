@@ -1,4 +1,4 @@
-// Stand-in for OpenIAB (namespace OnePF): records the calls; a purchase fails as cancelled unless
+// Stand-in for OpenIAB (namespace OnePF): a purchase fails as cancelled unless
 // a test has added its SKU to PaidSkus, and the outcome is raised at once.
 using System;
 using System.Collections.Generic;
@@ -28,17 +28,13 @@ namespace OnePF
     {
         /// <summary>SKUs a purchase of which is paid; set by a test.</summary>
         public static readonly List<string> PaidSkus = new List<string>();
-        /// <summary>Every call, as "method argument".</summary>
-        public static readonly List<string> Calls = new List<string>();
 
         public static void queryInventory()
         {
-            Calls.Add("queryInventory");
         }
 
         public static void purchaseProduct(string sku)
         {
-            Calls.Add("purchaseProduct " + sku);
             OpenIABEventManager.Purchased(sku, PaidSkus.Contains(sku));
         }
     }

@@ -1,5 +1,5 @@
 // Stand-in for the Tapjoy SDK (TapjoyPlugin, TapjoyEvent, ITapjoyEvent, TapjoyEventRequest,
-// TapjoyViewType): records the calls and raises the SDK's events at once. The points balance is 0
+// TapjoyViewType): raises the SDK's events at once. The points balance is 0
 // unless a test sets TapPoints; the offer wall opens and closes with nothing earned.
 using System;
 using System.Collections.Generic;
@@ -10,8 +10,6 @@ public static class TapjoyPlugin
 {
     /// <summary>The user's points balance on the Tapjoy server.</summary>
     public static int TapPoints;
-    /// <summary>Every call, as "method argument".</summary>
-    public static readonly List<string> Calls = new List<string>();
 
     public static event Action connectCallSucceeded;
     public static event Action connectCallFailed;
@@ -38,14 +36,12 @@ public static class TapjoyPlugin
 
     public static void RequestTapjoyConnect(string appId, string secretKey, Dictionary<string, object> flags)
     {
-        Calls.Add("RequestTapjoyConnect " + appId);
         if (connectCallSucceeded != null)
             connectCallSucceeded();
     }
 
     public static void GetTapPoints()
     {
-        Calls.Add("GetTapPoints");
         if (getTapPointsSucceeded != null)
             getTapPointsSucceeded(TapPoints);
     }
@@ -56,7 +52,6 @@ public static class TapjoyPlugin
     /// </summary>
     public static void SpendTapPoints(int points)
     {
-        Calls.Add("SpendTapPoints " + points);
         if (points > TapPoints)
         {
             if (spendTapPointsFailed != null)
@@ -70,7 +65,6 @@ public static class TapjoyPlugin
 
     public static void ShowOffers()
     {
-        Calls.Add("ShowOffers");
         if (viewOpened != null)
             viewOpened(TapjoyViewType.OFFERWALL);
         if (viewClosed != null)
@@ -79,12 +73,10 @@ public static class TapjoyPlugin
 
     public static void AppPause()
     {
-        Calls.Add("AppPause");
     }
 
     public static void AppResume()
     {
-        Calls.Add("AppResume");
     }
 }
 
@@ -118,7 +110,6 @@ public class TapjoyEvent
 
     public void Send()
     {
-        TapjoyPlugin.Calls.Add("Send " + name);
         callback.SendEventSucceeded(this, false);
     }
 }

@@ -1,13 +1,12 @@
-using System;
+// Stand-in of the native sign-in broker (the Facebook SDK and the store behind
+// HardwareManager.Broker), compiled into the game. It gives an access token only when
+// LoginWithFacebook asks for one, the same one on the same device (as a cached token is); there is
+// no store on this machine, so nothing is ever bought.
+using UnityEngine;
 using Velvetra.Device.Engine.Hardware;
 
 namespace Velvetra.Device.Engine.Unity.Hardware
 {
-    /// <summary>
-    /// Stand-in of the native sign-in broker (the Facebook SDK and the store behind
-    /// HardwareManager.Broker). It gives an access token only when LoginWithFacebook asks for one;
-    /// there is no store on this machine, so nothing is ever bought.
-    /// </summary>
     public class LoginBroker : Engine.Hardware.ILoginBroker
     {
         public event Engine.Hardware.LoginWithFacebookCompleted OnLoginWithFacebookCompleted;
@@ -16,7 +15,7 @@ namespace Velvetra.Device.Engine.Unity.Hardware
         {
             if (OnLoginWithFacebookCompleted != null)
             {
-                OnLoginWithFacebookCompleted(this, new FacebookLoginArgs { AccessToken = Guid.NewGuid().ToString("N") });
+                OnLoginWithFacebookCompleted(this, new FacebookLoginArgs { AccessToken = "fb" + SystemInfo.deviceUniqueIdentifier });
             }
         }
 
