@@ -154,6 +154,9 @@ public class LeaderBoards : MonoBehaviour
         if (!args.UserLogged) { HideLoading(); loginFacebookButton.SetActive(true); }
         _loginMngr.OnLoginCompleted -= _loginMngr_OnLoginCompleted;
         _loggedIn = args.UserLogged;
+        // Subscribed once again: the handler removes itself after every result, a failed login's too.
+        m_scoreManager.OnGetRankCompleted -= _ssManager_OnGetRankCompleted;
+        m_scoreManager.OnGetRankCompleted += _ssManager_OnGetRankCompleted;
         // Submits even when login failed; the rank list then depends on how the score manager
         // handles no user.
         m_scoreManager.SubmitScore(PlayerPrefs.GetInt("HighScore", 0));

@@ -165,6 +165,7 @@ public class LeaderBoardTests : GameTest
         int top = Top();
         StartGame();
         var account = Scored("Ada", top + 30);
+        PlayerPrefs.SetInt("HighScore", top + 40);
         OpenScreen();
         EngineHost.Run(0.5f);
         login.EmailInput.value = account.Email;
@@ -175,6 +176,15 @@ public class LeaderBoardTests : GameTest
         Assert.True(screen.loginFacebookButton.activeSelf && screen.LogIn.activeSelf);
         Assert.Equal(Localization.Get("Me"), screen.MyName.text);
         Assert.Equal(new[] { "Ada", (top + 30).ToString(), "1" }, Row(0));
+
+        // The right password then signs in, and the list comes back with the player's new best.
+        login.PasswordInput.value = account.Password;
+        screen.LogInEvritroID();
+        Assert.True(StepUntil(() => ManagerHelper.VelvetraID.CurrentUser != null));
+        Assert.True(StepUntil(() => screen.TopPlayersLabel.activeSelf));
+        Assert.False(screen.LogIn.activeSelf);
+        Assert.Equal("Ada", screen.MyName.text);
+        Assert.Equal(new[] { "Ada", (top + 40).ToString(), "1" }, Row(0));
         Assert.Empty(EngineHost.Errors);
     }
 
