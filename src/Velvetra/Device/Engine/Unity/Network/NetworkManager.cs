@@ -228,7 +228,7 @@ namespace Velvetra.Device.Engine.Unity.Network
                     if (_getStringError != null)
                     {
                         Debug.Log("Erro dentro da SubmitRequest: " + www.url);
-                        _getStringError(this, new GetStringArgs { Value = www.error });
+                        _getStringError(this, new GetStringArgs { Value = www.error, Url = www.url });
                     }
                 }
             }
@@ -237,7 +237,7 @@ namespace Velvetra.Device.Engine.Unity.Network
                 if (_getStringError != null)
                 {
                     Debug.Log("Exception dentro da SubmitRequest " + ex.Message + ":" + ex.Source);
-                    _getStringError(this, new GetStringArgs { Value = www.error });
+                    _getStringError(this, new GetStringArgs { Value = www.error, Url = www.url });
                 }
             }
             
@@ -296,7 +296,7 @@ namespace Velvetra.Device.Engine.Unity.Network
                     if (_getStringError != null)
                     {
                         Debug.Log("Erro dentro da SubmitRequest: " + www.url + "erro:"+ www.error + " :Texto: "+ www.text+": getStringCompleted" + (_getStringCompleted == null));
-                        _getStringError(this, new GetStringArgs { Value = www.error });
+                        _getStringError(this, new GetStringArgs { Value = www.error, Url = www.url });
                     }
                 }
                 
@@ -307,7 +307,7 @@ namespace Velvetra.Device.Engine.Unity.Network
                 if (_getStringError != null)
                 {
                     Debug.Log("Exception dentro da SubmitRequest " + ex.Message + ":" + ex.Source);
-                    _getStringError(this, new GetStringArgs { Value = www.error });
+                    _getStringError(this, new GetStringArgs { Value = www.error, Url = www.url });
                 }
             }
 		}
