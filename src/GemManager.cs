@@ -52,9 +52,8 @@ public class GemManager : MonoBehaviour
     {
         if (m_gemsFree.Count == 0)
             return null;
-        // The integer Range upper bound is exclusive, so the last free gem is never picked unless
-        // it is the only one.
-        Transform t = m_gemsFree[UnityEngine.Random.Range(0, m_gemsFree.Count - 1)];
+        // The integer Range upper bound is exclusive, so Count lets every free gem be picked.
+        Transform t = m_gemsFree[UnityEngine.Random.Range(0, m_gemsFree.Count)];
         t.gameObject.SetActive(true);
         t.GetComponent<Gem>().Reset();
         m_activeGems.Add(t);

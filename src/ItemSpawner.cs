@@ -142,13 +142,12 @@ public class ItemSpawner : MonoBehaviour
         }
         // Roll is in 0 to gross-1.
         int roll = UnityEngine.Random.Range(0, gross);
-        // Buckets start at the sector number, not zero, and the first bucket excludes its own
-        // start. Rolls outside every bucket fall back to gems.
-        int currentGross = GameManager.Instance.Data.Sector;
+        // Buckets start at zero and each covers Probability rolls, so every roll lands in one.
+        int currentGross = 0;
         foreach (var item in itemsAllowed)
         {
             //if with this item we exceed ratio we got the winner!
-            if (roll > currentGross && roll <= (currentGross + item.Probability))
+            if (roll >= currentGross && roll < (currentGross + item.Probability))
             {
                 return item.Item;
             }

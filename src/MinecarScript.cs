@@ -172,8 +172,8 @@ public class MinecarScript : BaseMono {
         // geometry.
         cartCollider.isTrigger = Controller.ROCKET_MODE;
 
-        // While paused or outside the run state, nothing moves and no fps is sampled.
-        if (Time.timeScale <= 0 || GameManager.Instance.State != GameManager.GameState.run)
+        // While paused or outside the run and death states, nothing moves and no fps is sampled.
+        if (Time.timeScale <= 0 || (GameManager.Instance.State != GameManager.GameState.run && GameManager.Instance.State != GameManager.GameState.death))
         {            
             return;
         }
@@ -738,10 +738,9 @@ public class MinecarScript : BaseMono {
             AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
         else
 		    AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
-		// Life has already been decremented, so Life - 1 indexes the slot that just emptied. Going
-		// from 3 to 2 drops the miner from slot 1. TakeHit is only reached with Life > 1, so the
-		// index is never negative.
-		Instantiate (_fallingMiners [GameManager.Instance.Data.Life - 1], _guys [GameManager.Instance.Data.Life - 1].position, _guys [GameManager.Instance.Data.Life - 1].rotation);
+		// Life has already been decremented, so Life indexes the slot that just emptied. Going
+		// from 3 to 2 drops the miner from slot 2.
+		Instantiate (_fallingMiners [GameManager.Instance.Data.Life], _guys [GameManager.Instance.Data.Life].position, _guys [GameManager.Instance.Data.Life].rotation);
 		GuysRenderControl();
 		_invTimer = 0;
 		_renderTickTimer = 0;

@@ -48,9 +48,10 @@ public class RailsGroup : MonoBehaviour
     /// </summary>
     internal void Reset()
     {
+        bool hadBody = rigidbody2D;
         if (rigidbody2D)
         {
-            // Removed immediately so the check further down sees no body on the same frame.
+            // Removed immediately; hadBody remembers it for the shake below.
             DestroyImmediate(rigidbody2D);
         }
 
@@ -67,8 +68,8 @@ public class RailsGroup : MonoBehaviour
         m_Collider.isTrigger = true;
         m_itemSpawner.Spawn();
 
-        // Because the body was removed above, this shake only runs if a body is still attached.
-        if (rigidbody2D)
+        // A group that came back with a body shakes at its new position.
+        if (hadBody)
         {
             m_shake.StartShake();
         }

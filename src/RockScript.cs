@@ -8,6 +8,7 @@ public class RockScript : BaseMono {
 
     private int _railsTouched;
     private Moveable m_moveable;
+    private PhysicsMaterial2D _material;
 
 	// Use this for initialization
 	void Start () {
@@ -16,7 +17,8 @@ public class RockScript : BaseMono {
     }
     
     /// <summary>
-    /// Clears the rail-touch count and builds a new physics material for every type change.
+    /// Clears the rail-touch count and builds a new physics material for every type change,
+    /// destroying the one built before.
     /// </summary>
     public void SetType(RockTypeEnum newType)
     {
@@ -50,6 +52,9 @@ public class RockScript : BaseMono {
         }
 
          collider2D.sharedMaterial = mat;
+        if (_material != null)
+            Destroy(_material);
+        _material = mat;
         
     }
     

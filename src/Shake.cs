@@ -41,5 +41,7 @@ public class Shake : MonoBehaviour
 
             yield return new WaitForSeconds(0.05f);
         }
+        // Back at the start height once the shake ends.
+        transform.position = new Vector3(m_transform.position.x, pos.y, pos.z);
     }
 }

@@ -96,7 +96,7 @@ public class UpgradeableElement : MonoBehaviour {
 		else
 		{
 			PlayerPrefs.SetInt( ItemName + "Remaining", Values[0] );
-			_valueRemaining = 0;
+			_valueRemaining = Values[0];
 		}
 		
 		if ( PlayerPrefs.HasKey( ItemName + "UIndex" ) )
