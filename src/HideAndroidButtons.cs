@@ -32,9 +32,14 @@ public class HideAndroidButtons : MonoBehaviour {
 			AndroidJavaObject currentActivity = Unity.GetStatic<AndroidJavaObject> ("currentActivity");
 			AndroidJavaObject window = currentActivity.Call<AndroidJavaObject> ("getWindow");
 
-			// The decor view is fetched again each time and replaces the previous reference
-			// without disposing it.
+			// The decor view is fetched again each time; the previous reference and the ones
+			// used to reach it are disposed.
+			if (decorView != null)
+				decorView.Dispose ();
 			decorView = window.Call<AndroidJavaObject> ("getDecorView");
+			window.Dispose ();
+			currentActivity.Dispose ();
+			Unity.Dispose ();
 
 			TurnImmersiveModeOn();
 		}

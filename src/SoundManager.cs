@@ -32,13 +32,14 @@ public class SoundManager : MonoBehaviour {
 	{
 		if (!_sounds.ContainsKey (path)) {
 			_sounds.Add (path, new Sound (Resources.Load<AudioClip> (path), gameObj));
-		} else if(_sounds[path].GameObj == null)
+		} else if(_sounds[path].GameObj == null || _sounds[path].GameObj != gameObj)
 		{
 			_sounds[path] = new Sound(Resources.Load<AudioClip> (path), gameObj);
 		}
 		_sounds[path].Volume = volume;
 		_sounds[path].Loop = loop;
-		_sounds [path].Play ();
+		if (playAfterLoad)
+			_sounds [path].Play ();
 		return _sounds [path];
 	}
 	
@@ -46,7 +47,7 @@ public class SoundManager : MonoBehaviour {
 	{
 		if (!_sounds.ContainsKey (audio.name)) {
 			_sounds.Add (audio.name, new Sound (audio, gameObj));
-		} else if(_sounds[audio.name].GameObj == null)
+		} else if(_sounds[audio.name].GameObj == null || _sounds[audio.name].GameObj != gameObj)
 		{
 			_sounds[audio.name] = new Sound(audio, gameObj);
 		}
