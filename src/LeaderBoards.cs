@@ -40,7 +40,7 @@ public class LeaderBoards : MonoBehaviour
     void Start()
     {
         WWFriends.alpha = 0.3f;
-        _friendsOnly = true;
+        _friendsOnly = false;
         _loginMngr = FindObjectOfType<VelvetraLoginManager>();
         _loggedIn = VelvetraID.CurrentUser != null;
 
@@ -128,6 +128,7 @@ public class LeaderBoards : MonoBehaviour
                 topPlayers.text = Localization.Get("TopFriends");
             // Re-added because the handler removes itself after every result.
             m_scoreManager.OnGetRankCompleted += _ssManager_OnGetRankCompleted;
+            Spinner.SetActive(true);
             m_scoreManager.Show(_friendsOnly);
 
             OrderButtons();

@@ -119,17 +119,18 @@ public class LeaderBoardTests : GameTest
         Assert.False(screen.Spinner.activeSelf);
 
         screen.ChangeFriendsOnly();
-        Assert.Equal(Localization.Get("TopWorldWide"), screen.topPlayers.text);
-        Assert.False(screen.TopPlayersLabel.activeSelf);
-        Assert.True(StepUntil(() => screen.TopPlayersLabel.activeSelf));
-        Assert.Equal(new[] { "Bea", (top + 20).ToString(), "2" }, Row(1));
-
-        screen.ChangeFriendsOnly();
         Assert.Equal(Localization.Get("TopFriends"), screen.topPlayers.text);
         Assert.True(screen.Friends.activeSelf && !screen.WorldWide.activeSelf);
+        Assert.False(screen.TopPlayersLabel.activeSelf);
         Assert.True(StepUntil(() => screen.TopPlayersLabel.activeSelf));
         Assert.Equal(new[] { "Bea", (top + 20).ToString(), "2" }, Row(0));
         Assert.All(rows.Skip(1).SelectMany(r => r), l => Assert.Equal("", l.text));
+
+        EngineHost.Run(2.1f);
+        screen.ChangeFriendsOnly();
+        Assert.Equal(Localization.Get("TopWorldWide"), screen.topPlayers.text);
+        Assert.True(StepUntil(() => screen.TopPlayersLabel.activeSelf));
+        Assert.Equal(new[] { "Bea", (top + 20).ToString(), "2" }, Row(1));
         Assert.Empty(EngineHost.Errors);
     }
 
