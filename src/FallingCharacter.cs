@@ -28,12 +28,12 @@ public class FallingCharacter : BaseMono
 
         // Real time ignores Time.timeScale, so the character keeps moving while the game is
         // paused.
-        float step = Time.realtimeSinceStartup - previousTime;
-        T.position += new Vector3(initialVelocity.x, initialVelocity.y, 0) * step;
+        T.position += new Vector3(initialVelocity.x, initialVelocity.y, 0) * (Time.realtimeSinceStartup - previousTime);
 
         previousTime = Time.realtimeSinceStartup;
 		
-        // Gravity is per second, scaled by the same real-time step as the position.
-        initialVelocity = initialVelocity - (Vector2.up * gravity * step);
+        // Gravity is applied once per frame, not per second. After 60 frames the y velocity is 1.0
+        // - 60 * 0.8 = -47.
+        initialVelocity = initialVelocity - (Vector2.up * gravity);
     }
 }

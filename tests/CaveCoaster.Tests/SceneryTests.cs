@@ -117,7 +117,7 @@ public class SceneryTests : GameTest
         EngineHost.Step();
         EngineHost.Step();
         Assert.True(guy.transform.position.y > 0);
-        EngineHost.Run(3f);
+        EngineHost.Run(0.5f);
         Assert.True(guy.transform.position.y < 0);
         Assert.True(guy.transform.position.x < 0);
     }
