@@ -49,12 +49,14 @@ namespace Velvetra.Device.Engine.Services
         public void Show(Uri paymentURI)
         {
             _webView.Show(paymentURI, _width, _height, _verticalAlignment);
-            // The handler is attached after Show and is detached again on the first response.
+            // The handler is attached after Show and is detached again on the first response or
+            // on Hide.
             _webView.GetResponse += new GetResponseCompleted(_webView_GetResponse);
         }
 
         public void Hide()
         {
+            _webView.GetResponse -= new GetResponseCompleted(_webView_GetResponse);
             _webView.Close();
         }
         #endregion Methods (Public)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using Velvetra.Device.Engine.Network;
 using Velvetra.Device.Engine.IO;
@@ -9,8 +10,8 @@ namespace Velvetra.Device.Engine.Services
 {
     /// <summary>
     /// Wraps the account service calls. Every request subscribes its own handlers to the shared
-    /// ManagerHelper.Network events and each handler unsubscribes itself, so overlapping requests
-    /// of different kinds can see each other's replies.
+    /// ManagerHelper.Network events; each handler skips replies and errors for other URLs, and on
+    /// its own unsubscribes both of its request's handlers.
     /// </summary>
     public class VelvetraIDManager
     {
@@ -132,8 +133,8 @@ namespace Velvetra.Device.Engine.Services
             pars.Add("email", request.Email);
             pars.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
             pars.Add("deviceString", ManagerHelper.Hardware.ID);
-            pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-            pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());            
+            pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+            pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));            
             pars.Add("clientVersion", EvritroConstants.ClientVersion);
 
             // An empty or null password is left out entirely rather than sent as an empty field.
@@ -153,8 +154,7 @@ namespace Velvetra.Device.Engine.Services
             // Server failures arrive later through the error event.
             try
             {
-                // Only the completion handler unsubscribes itself here, so the error handler stays
-                // attached after a success and fires on later unrelated network errors.
+                // Either handler unsubscribes both on this request's reply or error.
                 ManagerHelper.Network.OnGetStringCompleted += new GetStringCompleted(_networkManager_SubmitFeedback_OnGetStringCompleted);
                 ManagerHelper.Network.OnGetStringError += new GetStringError(_networkManager_SubmitFeedback_OnGetStringError);
                 Dictionary<String, String> pars = new Dictionary<String, String>();
@@ -168,8 +168,8 @@ namespace Velvetra.Device.Engine.Services
                 pars.Add("feedbackTypeCode", request.FeedbackTypeCode.ToString());
                 pars.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
                 pars.Add("deviceString", ManagerHelper.Hardware.ID);
-                pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-                pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+                pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+                pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
                 pars.Add("clientVersion", EvritroConstants.ClientVersion);
 
                 ManagerHelper.Network.GetStringAsync(Constants.URI_FEEDBACK_SEND.Replace("{0}", EvritroConstants.VelvetraServicesVersion.ToString()), "POST", pars);
@@ -185,9 +185,13 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_SubmitFeedback_OnGetStringCompleted(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("SubmitFeedback"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_SubmitFeedback_OnGetStringCompleted);
+            ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_SubmitFeedback_OnGetStringError);
             // When nobody listens or the body is empty, the reply is dropped without raising
-            // anything, but the handler has already unsubscribed.
+            // anything, but the handlers have already unsubscribed.
             if (_submitFeedbackCompleted != null && !String.IsNullOrEmpty(e.Value))
             {
                 Dictionary<String, Object> json = (Dictionary<String, Object>)ManagerHelper.Serialization.JsonDeserialize(e.Value);
@@ -206,6 +210,9 @@ namespace Velvetra.Device.Engine.Services
         /// </summary>
         private void _networkManager_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("authenticate"))
+                return;
+
             ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
             ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_Authenticate_OnGetStringCompleted);
 
@@ -219,6 +226,10 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_SubmitFeedback_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("SubmitFeedback"))
+                return;
+
+            ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_SubmitFeedback_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_SubmitFeedback_OnGetStringError);
 
             if (_submitFeedbackError != null)
@@ -249,8 +260,10 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_CreateSimple_OnGetStringError(object sender, GetStringArgs e)
         {
-            // Only the error handler is removed, so the completion handler stays subscribed after
-            // a failure.
+            if (!e.Url.Contains("createsimple"))
+                return;
+
+            ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_CreateSimple_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_CreateSimple_OnGetStringError);
 
             if (_createVelvetraIdError != null)
@@ -276,6 +289,10 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_UpdateUsername_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("updateusername"))
+                return;
+
+            ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_UpdateUsername_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_UpdateUsername_OnGetStringError);
 
             if (_updateUserNameError != null)
@@ -301,6 +318,10 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_ResetPass_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("resetpassword"))
+                return;
+
+            ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_ResetPass_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_ResetPass_OnGetStringError);
             if (_resetPasswordError != null)
             {
@@ -310,7 +331,11 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_ResetPass_OnGetStringCompleted(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("resetpassword"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_ResetPass_OnGetStringCompleted);
+            ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_ResetPass_OnGetStringError);
 
             if (_resetPasswordCompleted != null && !String.IsNullOrEmpty(e.Value))
             {
@@ -324,7 +349,11 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_UpdateUsername_OnGetStringCompleted(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("updateusername"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_UpdateUsername_OnGetStringCompleted);
+            ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_UpdateUsername_OnGetStringError);
 
             if (_updateUserNameCompleted != null && !String.IsNullOrEmpty(e.Value))
             {
@@ -338,7 +367,11 @@ namespace Velvetra.Device.Engine.Services
 
         private void _networkManager_CreateSimple_OnGetStringCompleted(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("createsimple"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_CreateSimple_OnGetStringCompleted);
+            ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_CreateSimple_OnGetStringError);
 
             if (_createVelvetraIdCompleted != null && !String.IsNullOrEmpty(e.Value))
             {
@@ -492,8 +525,8 @@ namespace Velvetra.Device.Engine.Services
                     pars.Add("clientVersion", EvritroConstants.ClientVersion);
                     pars.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
                     pars.Add("deviceString", ManagerHelper.Hardware.ID);
-                    pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-                    pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+                    pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+                    pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
                     pars.Add("velvetraIDKey", VelvetraIDKey);
                     // The TOTALUSES setting must exist. A null from GetValue throws here and is
                     // swallowed.
@@ -503,14 +536,13 @@ namespace Velvetra.Device.Engine.Services
                 {
                         pars.Add("showInfo", "true");
                     }                
+                    // Stored before the request starts, so even an early reply finds _manager set in
+                    // the handler.
+                    _manager = manager;
                 manager.OnGetStringCompleted += new GetStringCompleted(newNetworkManager_OnGetStringCompleted);
 
                 string url = Constants.URI_PRODUCT_USAGELOG.Replace("{0}", EvritroConstants.VelvetraServicesVersion + "");
                     manager.GetStringAsync(url, "POST", pars);
-
-                    // Stored after the request starts. A reply that arrives before this line would
-                    // find _manager unset in the handler.
-                    _manager = manager;
             }
             catch
             { 
@@ -572,8 +604,8 @@ namespace Velvetra.Device.Engine.Services
                 pars.Add("authToken", CurrentUser.AuthToken);
                 pars.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
                 pars.Add("deviceString", ManagerHelper.Hardware.ID);
-                pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-                pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+                pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+                pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
                 pars.Add("clientVersion", EvritroConstants.ClientVersion);
 
                 ManagerHelper.Network.GetStringAsync(Constants.URI_ID_REAUTH.Replace("{0}", EvritroConstants.VelvetraServicesVersion.ToString()), "POST", pars);
@@ -592,7 +624,7 @@ namespace Velvetra.Device.Engine.Services
         private void _networkManager_Authenticate_OnGetStringCompleted(object sender, GetStringArgs e)
         {
             // Every request on the shared manager reaches this handler. Replies whose URL lacks
-            // "authenticate" are skipped and the subscription is kept. Every authentication URI
+            // "authenticate" are skipped and the subscriptions are kept. Every authentication URI
             // (authenticate, reauthenticate, authenticatebroker) contains that word.
             if (!e.Url.Contains("authenticate"))
                 return;
@@ -601,6 +633,7 @@ namespace Velvetra.Device.Engine.Services
             // signed in.
             CurrentUser = null;
             ManagerHelper.Network.OnGetStringCompleted -= new GetStringCompleted(_networkManager_Authenticate_OnGetStringCompleted);
+            ManagerHelper.Network.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
             Dictionary<String, Object> json = (Dictionary<String, Object>)ManagerHelper.Serialization.JsonDeserialize(e.Value);
             int IdReturnCode = Convert.ToInt32(json["IdReturnCode"]);
             string Message = json["Message"] == null ? String.Empty : json["Message"].ToString();
@@ -688,8 +721,8 @@ namespace Velvetra.Device.Engine.Services
             pars.Add("accessToken", accesstoken);
             pars.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
             pars.Add("deviceString", ManagerHelper.Hardware.ID);
-            pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-            pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+            pars.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+            pars.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
             pars.Add("clientVersion", EvritroConstants.ClientVersion);
             pars.Add("authProviderTypeCode", authProviderTypeCode.ToString());
 

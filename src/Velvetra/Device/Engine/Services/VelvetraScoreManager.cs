@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Velvetra.Device.Engine.Network;
 using Velvetra.Device.Engine.Location;
 using Velvetra.Device.Engine.Serialization;
@@ -87,8 +88,8 @@ namespace Velvetra.Device.Engine.Services
             values.Add("score", request.Score.ToString());
             values.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
             values.Add("deviceString", ManagerHelper.Hardware.ID);
-            values.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-            values.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+            values.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+            values.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
             values.Add("clientVersion", EvritroConstants.ClientVersion);
 
             _manager.GetStringAsync(Constants.URI_SCORE_SUBMIT.Replace("{0}", EvritroConstants.VelvetraServicesVersion.ToString()), "POST", values);
@@ -99,6 +100,10 @@ namespace Velvetra.Device.Engine.Services
         /// </summary>
         void _networkManager_SubmitScore_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("sendscore"))
+                return;
+
+            _manager.OnGetStringCompleted -= _networkManager_SubmitScore_OnGetStringCompleted;
             _manager.OnGetStringError -= _networkManager_SubmitScore_OnGetStringError;
 
             if (_submitScoreError != null)
@@ -126,6 +131,10 @@ namespace Velvetra.Device.Engine.Services
 
         void _networkManager_retrieveScore_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("getranking"))
+                return;
+
+            _manager.OnGetStringCompleted -= _networkManager_retrieveScore_OnGetStringCompleted;
             _manager.OnGetStringError -= _networkManager_retrieveScore_OnGetStringError;
 
             if (_retrieveScoreError != null)
@@ -134,12 +143,17 @@ namespace Velvetra.Device.Engine.Services
         }
 
         /// <summary>
-        /// The handler detaches itself first, and nothing is parsed or raised when no one listens
-        /// or the reply is empty, so an empty reply produces no event.
+        /// Replies for other URLs are skipped; on its own reply the handler detaches both retrieve
+        /// handlers first, and nothing is parsed or raised when no one listens or the reply is
+        /// empty, so an empty reply produces no event.
         /// </summary>
         void _networkManager_retrieveScore_OnGetStringCompleted(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("getranking"))
+                return;
+
             _manager.OnGetStringCompleted -= _networkManager_retrieveScore_OnGetStringCompleted;
+            _manager.OnGetStringError -= _networkManager_retrieveScore_OnGetStringError;
 
             if (_retrieveScoreCompleted != null && !string.IsNullOrEmpty(e.Value))
             {
@@ -196,12 +210,16 @@ namespace Velvetra.Device.Engine.Services
         }
 
         /// <summary>
-        /// The handler detaches itself first, and no listener or an empty reply means nothing is
-        /// parsed or raised.
+        /// Replies for other URLs are skipped; on its own reply the handler detaches both submit
+        /// handlers first, and no listener or an empty reply means nothing is parsed or raised.
         /// </summary>
         void _networkManager_SubmitScore_OnGetStringCompleted(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("sendscore"))
+                return;
+
             _manager.OnGetStringCompleted -= _networkManager_SubmitScore_OnGetStringCompleted;
+            _manager.OnGetStringError -= _networkManager_SubmitScore_OnGetStringError;
 
             if (_submitScoreCompleted != null && !string.IsNullOrEmpty(e.Value))
             {
