@@ -39,6 +39,14 @@ public class LibraryTests : GameTest
 
     static string Saved(string name) => Path.Combine(Application.persistentDataPath, name);
 
+    /// <summary>Starts a library call with the services out of reach (the default address).</summary>
+    static void Offline(Action call)
+    {
+        Constants.Service_State = ServicesState.Default;
+        call();
+        Constants.Service_State = ServicesState.Local;
+    }
+
     [Fact]
     public void S1_EmailSignInIsSavedEncryptedRestoredAtStartAndLogoutDeletesIt()
     {
@@ -62,6 +70,13 @@ public class LibraryTests : GameTest
         string stored = File.ReadAllText(Saved("auth.evritro"));
         Assert.DoesNotContain(account.Key, stored);
         Assert.Contains(account.Key, ManagerHelper.Cryptography.DecryptString(stored));
+        int authErrors = 0;
+        bool resetFailed = false;
+        ManagerHelper.VelvetraID.OnAuthenticateError += (s, e) => authErrors++;
+        ManagerHelper.VelvetraID.OnResetPasswordError += (s, e) => resetFailed = true;
+        Offline(() => ManagerHelper.VelvetraID.ResetPasswordAsync(new ResetPasswordRequest { Email = account.Email }));
+        Assert.True(StepUntil(() => resetFailed));
+        Assert.Equal(0, authErrors);
 
         EngineHost.Reset();
         StartLibrary();
@@ -144,6 +159,19 @@ public class LibraryTests : GameTest
         Assert.Equal("Great cave", sent["text"]);
         Assert.Equal("2", sent["feedbackTypeCode"]);
         Assert.Equal(account.Key, sent["velvetraIdKey"]);
+
+        int stale = 0;
+        id.OnUpdateUsernameError += (s, e) => stale++;
+        id.OnResetPasswordError += (s, e) => stale++;
+        id.OnSubmitFeedbackError += (s, e) => stale++;
+        bool createFailed = false;
+        id.OnCreateVelvetraIdError += (s, e) => createFailed = true;
+        Offline(() => id.CreateSimpleVelvetraIDAsync(new CreateVelvetraIDRequest { Email = "x" + email, Password = "pw3", Username = "Dia" }));
+        Assert.True(StepUntil(() => createFailed));
+        (created, updated) = (null, null);
+        id.UpdateUsernameAsync(new UpdateUsernameRequest { VelvetraIDKey = account.Key, Username = "Dora" });
+        Assert.True(StepUntil(() => updated != null));
+        Assert.Equal((0, null), (stale, created));
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -228,6 +256,16 @@ public class LibraryTests : GameTest
         score.RetrieveScoreAsync(new RetrieveScoreRequest { VelvetraIDKey = low.Key });
         Assert.True(StepUntil(() => ranking != null));
         Assert.Equal(l.Position, ranking.Items.Single().Position);
+
+        int submitErrors = 0, retrieveErrors = 0;
+        score.OnSubmitScoreError += (s, e) => submitErrors++;
+        score.OnRetrieveScoreError += (s, e) => retrieveErrors++;
+        ranking = null;
+        Offline(() => score.SubmitScoreAsync(new SubmitScoreRequest { VelvetraID = low.Key, AuthToken = low.AuthToken, Score = 140 }));
+        score.RetrieveScoreAsync(new RetrieveScoreRequest { VelvetraIDKey = low.Key });
+        Assert.True(StepUntil(() => ranking != null && submitErrors > 0));
+        EngineHost.Run(0.2f);
+        Assert.Equal((1, 0, 2, 120), (submitErrors, retrieveErrors, submitted, ranking.Items.Single().Score));
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -274,13 +312,18 @@ public class LibraryTests : GameTest
         Assert.False(paid.Value);
         Assert.Equal("signed", held.SignedRequest);
 
-        int responses = 0;
-        var payment = new PaymentController(new WebViewContainer(start), 320, 480, VerticalAlignment.Middle);
+        int responses = 0, loads = 0;
+        var web = new WebViewContainer(start);
+        web.GetResponse += (s, e) => loads++;
+        var payment = new PaymentController(web, 320, 480, VerticalAlignment.Middle);
         payment.OnGetResponseCompleted += (s, e) => responses++;
+        payment.Show(new Uri(Server.BaseUrl + "/pay/" + order.EvritroPayOrderKey));
+        payment.Hide();
+        Assert.True(StepUntil(() => loads == 1));
         payment.Show(new Uri(Server.BaseUrl + "/pay/" + order.EvritroPayOrderKey));
         Assert.True(StepUntil(() => responses > 0));
         EngineHost.Run(0.2f);
-        Assert.Equal(1, responses);
+        Assert.Equal((1, 2), (responses, loads));
         Assert.Empty(EngineHost.Errors);
     }
 
