@@ -237,6 +237,7 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceName { get { return Environment.MachineName; } }
+        public static string operatingSystem { get { return Environment.OSVersion.VersionString; } }
         /// <summary>Stable per machine: a hex digest of the machine name.</summary>
         public static string deviceUniqueIdentifier
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -14,6 +15,8 @@ using Velvetra.Device.Engine.IO;
 using Velvetra.Device.Engine.Network;
 using Velvetra.Device.Engine.Services;
 using Velvetra.Device.Engine.Unity;
+using Velvetra.Device.Engine.Unity.IO;
+using Velvetra.Device.Engine.Unity.Location;
 using Velvetra.Device.Engine.Unity.Network;
 using Xunit;
 
@@ -281,6 +284,12 @@ public class LibraryTests : GameTest
         Assert.True(StepUntil(() => responses > 0));
         EngineHost.Run(0.2f);
         Assert.Equal(1, responses);
+        string page;
+        using (Serve(Encoding.UTF8.GetBytes("<html>Thank you</html>"), out page))
+        {
+            payment.Show(new Uri(page + "done"));
+            Assert.True(StepUntil(() => responses == 2));
+        }
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -354,6 +363,25 @@ public class LibraryTests : GameTest
         Assert.True(unzipped);
         Assert.Equal("rails and gems", File.ReadAllText(Saved("levels/level.txt")));
         Assert.False(File.Exists(Saved("outside.txt")));
+
+        var packed = new MemoryStream();
+        // Packed through a stream that can't seek, so the entry's sizes follow its data.
+        using (var archive = new ZipArchive(new GZipStream(packed, CompressionLevel.Fastest), ZipArchiveMode.Create))
+        using (var writer = new StreamWriter(archive.CreateEntry("maps/long.txt").Open()))
+            writer.Write(new string('g', 10000));
+        var streamed = new MemoryStream();
+        new GZipStream(new MemoryStream(packed.ToArray()), CompressionMode.Decompress).CopyTo(streamed);
+        file.SaveAsync("packs/long.zip", streamed.ToArray());
+        file.DecompressFile("long.zip", "packs", "packs\\levels");
+        Assert.Equal(new string('g', 10000), File.ReadAllText(Saved("levels/maps/long.txt")));
+        file.DecompressFile("missing.zip", "packs", "packs\\levels");
+        Assert.False(unzipped);
+
+        File.WriteAllText(Saved("cache"), "fresh");
+        File.WriteAllText(Saved("001.pkg"), "fresh");
+        ((FileManager)file).ClearCacheByDate();
+        file.EraseFilesInPath("*.pkg");
+        Assert.True(File.Exists(Saved("cache")) && File.Exists(Saved("001.pkg")));
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -382,7 +410,7 @@ public class LibraryTests : GameTest
     [Fact]
     public void S11_DownloadsAreSavedAndReportedAndOfflineReportsNothing()
     {
-        StartLibrary();
+        var start = StartLibrary();
         var network = ManagerHelper.Network;
         byte[] body = Encoding.UTF8.GetBytes("bundle bytes");
         string url;
@@ -394,6 +422,20 @@ public class LibraryTests : GameTest
             Assert.True(StepUntil(() => reports.Count > 0));
             Assert.Equal(body, reports[0].File);
             Assert.Equal(body, File.ReadAllBytes(Saved("downloads/level.bin")));
+            network.DownloadFileAsync(url + "a.bin", "downloads/a.bin");
+            network.DownloadFileAsync(url + "b.bin", "downloads/b.bin");
+            Assert.True(StepUntil(() => reports.Count == 3));
+            Assert.Equal(body, File.ReadAllBytes(Saved("downloads/a.bin")));
+            var fake = new FakeNetworkManager(start);
+            fake.DownloadFileAsync(url + "a.bin", "downloads/fake-a.bin");
+            fake.DownloadFileAsync(url + "b.bin", "downloads/fake-b.bin");
+            Assert.True(StepUntil(() => File.Exists(Saved("downloads/fake-a.bin")) && File.Exists(Saved("downloads/fake-b.bin"))));
+
+            string text = null;
+            network.OnGetStringCompleted += (s, e) => { if (e.Url == url + "plain") text = e.Value; };
+            network.GetStringAsync(url + "plain", "POST", false, new Dictionary<string, string>());
+            Assert.True(StepUntil(() => text != null));
+            Assert.Equal("bundle bytes", text);
 
             network.DonwloadGameBundle(url + "bundle");
             // It polls the download each frame instead of waiting for it.
@@ -404,6 +446,15 @@ public class LibraryTests : GameTest
             }
             Assert.NotNull(network.TypedDownloadedResource);
             Assert.Equal(body, File.ReadAllBytes(Saved("Bundles1.unity3d")));
+            EvritroConstants.BundleVersion = 2;
+            network.DonwloadGameBundle("http://127.0.0.1:9/bundle");
+            for (int i = 0; i < 400 && network.TypedDownloadedResource != null; i++)
+            {
+                System.Threading.Thread.Sleep(5);
+                EngineHost.Step();
+            }
+            Assert.Null(network.TypedDownloadedResource);
+            Assert.False(File.Exists(Saved("Bundles2.unity3d")));
 
             EngineHost.Reachability = NetworkReachability.NotReachable;
             reports.Clear();
@@ -430,6 +481,21 @@ public class LibraryTests : GameTest
         Assert.Equal((0d, 0d), (position.Latitude, position.Longitude));
         Assert.Equal("Failed", ManagerHelper.Geolocation.CurrentStatus);
         Assert.False(ManagerHelper.Geolocation.IsAvaiable);
+        Assert.Equal(SystemInfo.operatingSystem, ManagerHelper.Hardware.DeviceSystemVersion);
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+            EvritroConstants.DeviceTypeCode = (int)Velvetra.Device.Engine.DeviceType.UnityWeb;
+            var web = new GeolocationManager();
+            web.Geolocation("-23.5;-46.25");
+            Assert.Equal((-23.5, -46.25), (web.Position.Latitude, web.Position.Longitude));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            EvritroConstants.DeviceTypeCode = 2;
+        }
 
         var serialization = ManagerHelper.Serialization;
         var json = (Dictionary<string, object>)serialization.JsonDeserialize(serialization.JsonSerialize(

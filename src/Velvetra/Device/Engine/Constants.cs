@@ -145,7 +145,7 @@ namespace Velvetra.Device.Engine
         /// </summary>
         public static string URI_CHAT_WEBSOCKET
         {
-            get { return @"ws://services.example/api/WebChat/ChatAuthenticate"; }
+            get { return @"wss://services.example/api/WebChat/ChatAuthenticate"; }
         }
 
         public static string URI_CHAT_GETCHATGROUP

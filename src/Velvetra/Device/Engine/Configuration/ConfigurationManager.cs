@@ -170,7 +170,7 @@ namespace Velvetra.Device.Engine.Configuration
 		}
 
 		/// <summary>
-		/// Dictionary.Add throws on a duplicate key, and any error here leaves the file unwritten
+		/// A key held twice keeps its last value; any other error here leaves the file unwritten
 		/// without notice.
 		/// </summary>
 		public void SaveToFile()
@@ -180,7 +180,7 @@ namespace Velvetra.Device.Engine.Configuration
 				var dictionary = new Dictionary<string, string>();
 				foreach (var configurationModel in _values)
 				{
-					dictionary.Add(configurationModel.Key, configurationModel.Value);
+					dictionary[configurationModel.Key] = configurationModel.Value;
 				}
 				var xmlString = _serializationManager.XmlSerialize(dictionary);
 				var xmlCrypto = _cryptographyManager.EncryptString(xmlString);

@@ -70,7 +70,7 @@ namespace Velvetra.Device.Engine.Unity.Hardware
         {
             get
             {
-                return SystemInfo.deviceName;
+                return SystemInfo.operatingSystem;
             }
         }
 

@@ -142,7 +142,7 @@ namespace Velvetra.Device.Engine.Unity.IO
 
                 // The comparison uses day-of-year only, so across a new year the difference turns
                 // negative. Only files with no extension are considered.
-                if(DateTime.Now.DayOfYear - arquivo.CreationTime.DayOfYear <= EvritroConstants.DaysToExpireCache && string.IsNullOrEmpty(arquivo.Extension))
+                if(DateTime.Now.DayOfYear - arquivo.CreationTime.DayOfYear >= EvritroConstants.DaysToExpireCache && string.IsNullOrEmpty(arquivo.Extension))
                 {
                     Debug.Log("Apagar o cache antigo");
                     File.Delete(arquivo.FullName);
@@ -329,11 +329,13 @@ namespace Velvetra.Device.Engine.Unity.IO
             // Keeps only the segment after the first backslash, so the argument must contain one.
             destinationFolder = destinationFolder.Split('\\')[1];
             string destinationPath = _localPath + "/" + destinationFolder;
+            bool decompressionOK = true;
+            ZipInputStream zipStream = null;
 
             try
             {
                 string zipFile = filePath;
-                ZipInputStream zipStream = new ZipInputStream(File.OpenRead(zipFile));
+                zipStream = new ZipInputStream(File.OpenRead(zipFile));
                 ZipEntry zipEntry;
 
                 while ((zipEntry = zipStream.GetNextEntry()) != null)
@@ -341,13 +343,15 @@ namespace Velvetra.Device.Engine.Unity.IO
                     string fileName = zipEntry.Name;
                     string outputPath = destinationPath + "/" + fileName;
 
-                    // Entries with empty names, or names that resolve outside the destination
-                    // folder, are skipped.
-                    if (fileName != string.Empty && IsInsideFolder(destinationPath, outputPath))
+                    // Folder entries, entries with empty names, or names that resolve outside the
+                    // destination folder, are skipped; an entry's own folders are created.
+                    if (fileName != string.Empty && zipEntry.IsFile && IsInsideFolder(destinationPath, outputPath))
                     {
                         long size = zipEntry.Size;
-                        // The buffer is sized from the entry's declared size.
-                        byte[] data = new byte[zipEntry.Size];
+                        // A fixed buffer: the declared size is -1 for an entry written as a stream.
+                        byte[] data = new byte[4096];
+                        Directory.CreateDirectory(Path.GetDirectoryName(outputPath));
+                        FileStream output = new FileStream(outputPath, FileMode.Create, FileAccess.Write);
 
                         while (true)
                         {
@@ -355,23 +359,33 @@ namespace Velvetra.Device.Engine.Unity.IO
 
                             if (size > 0)
                             {
-                                File.WriteAllBytes(outputPath, data);
+                                output.Write(data, 0, (int)size);
                             }
                             else
                             {
                                 break;
                             }
                         }
+
+                        output.Close();
                     }
                 }
             }
             catch(Exception ex)
             {
                 Debug.Log(ex.Message);
+                decompressionOK = false;
+            }
+            finally
+            {
+                if (zipStream != null)
+                {
+                    zipStream.Close();
+                }
             }
 
-            // Completion always reports success, even after an exception was logged.
-            _decompressFileCompleted(null, new DecompressFileArgs() { DecompressionOK = true });
+            // Completion reports failure after an exception was logged.
+            _decompressFileCompleted(null, new DecompressFileArgs() { DecompressionOK = decompressionOK });
         }
 
         private static bool IsInsideFolder(string folder, string path)
@@ -413,7 +427,7 @@ namespace Velvetra.Device.Engine.Unity.IO
                 for (int i = 0; i < arquivos.Length; i++)
                 {
                     FileInfo arquivo = new FileInfo(arquivos[i]);
-                    if (DateTime.Now.DayOfYear - arquivo.CreationTime.DayOfYear <= EvritroConstants.DaysToExpireCache)
+                    if (DateTime.Now.DayOfYear - arquivo.CreationTime.DayOfYear >= EvritroConstants.DaysToExpireCache)
                     {
                         Debug.Log("Apagar o cache antigo");
                         File.Delete(arquivo.FullName);

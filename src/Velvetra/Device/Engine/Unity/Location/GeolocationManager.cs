@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Velvetra.Device;
 using Velvetra.Device.Engine.Location;
 using UnityEngine;
@@ -126,8 +127,8 @@ namespace Velvetra.Device.Engine.Unity.Location
 
         public void Geolocation(string position)
         {
-            double latitude = Convert.ToDouble(position.Split(';')[0]);
-            double longitude = Convert.ToDouble(position.Split(';')[1]);
+            double latitude = Convert.ToDouble(position.Split(';')[0], CultureInfo.InvariantCulture);
+            double longitude = Convert.ToDouble(position.Split(';')[1], CultureInfo.InvariantCulture);
 
             _position.Latitude = latitude;
             _position.Longitude = longitude;

@@ -96,8 +96,8 @@ namespace Velvetra.Device.Engine.Unity.Network
 
             ManagerHelper.File.OnLoadFileCompleted -= _fileManager_OnLoadFileCompleted;
 
-            // A null FileStream (key absent) throws here, since MemoryStream rejects null.
-            MemoryStream stream = new MemoryStream(e.FileStream);
+            // A null FileStream (key absent) reads as empty text.
+            MemoryStream stream = new MemoryStream(e.FileStream ?? new byte[0]);
             StreamReader reader = new StreamReader(stream);
             // The text is only logged; no completion event is raised.
             string txt = reader.ReadToEnd();
@@ -114,22 +114,22 @@ namespace Velvetra.Device.Engine.Unity.Network
             _fileName = file;
             Debug.Log("Download File: " + url);
             _downloader = new WWW(url);
-            _scene.StartCoroutine(DownloadFile());
+            _scene.StartCoroutine(DownloadFile(_downloader, _fileName));
 
         }
 
-		private IEnumerator DownloadFile()
+		private IEnumerator DownloadFile(WWW downloader, string fileName)
 		{
-			yield return _downloader;
-			if (_downloader.error != null)
+			yield return downloader;
+			if (downloader.error != null)
 			{
 				// Thrown inside a coroutine, this stops it and is logged by Unity instead of
 				// reaching the caller.
-				throw new Exception("WWW download had an error:" + _downloader.error);
+				throw new Exception("WWW download had an error:" + downloader.error);
 			}
-			// Saves under the name passed to DownloadFileAsync; a second call before completion
-			// replaces _fileName and _downloader.
-			ManagerHelper.File.SaveAsync(_fileName, _downloader.bytes);
+			// Saves under the name passed to its own DownloadFileAsync call, even when a second
+			// call starts before completion.
+			ManagerHelper.File.SaveAsync(fileName, downloader.bytes);
 		}
 
         public void PauseDownload()

@@ -215,9 +215,10 @@ namespace Velvetra.Device.Engine.Unity.Network
                 if (string.IsNullOrEmpty(www.error) && _getStringCompleted != null && !string.IsNullOrEmpty(www.text))
                 {
                     string value = www.text ?? string.Empty;
-                    // The response is always gunzipped; on failure ExtractGZip returns "" and
-                    // raises the error event, and completion is still raised with "".
-                    value = ExtractGZip(www.bytes);
+                    // With useGZipPack the response is gunzipped; on failure ExtractGZip returns ""
+                    // and raises the error event, and completion is still raised with "".
+                    if (useGZipPack)
+                        value = ExtractGZip(www.bytes);
                     Debug.Log("Depois do parse" + value);
 
 
@@ -326,23 +327,23 @@ namespace Velvetra.Device.Engine.Unity.Network
             }
 	        
 			_fileName = file;
-			// Only one download is tracked; a new call replaces _downloader and _fileName for any
-			// coroutine still waiting.
+			// Each coroutine keeps its own downloader and file name, so a new call leaves a
+			// download still waiting untouched.
 			_downloader = new WWW(url);
-			_scene.StartCoroutine(DownloadFile());
+			_scene.StartCoroutine(DownloadFile(_downloader, _fileName));
 	    }
 
 
-	    private IEnumerator DownloadFile()
+	    private IEnumerator DownloadFile(WWW downloader, string fileName)
 		{
             if (_downloadProgress != null)
             {
-                // Reads _downloader before the null check below, so a null downloader throws here
+                // Reads downloader before the null check below, so a null downloader throws here
                 // when a progress subscriber exists.
-                _downloadProgress(null, new DownloadProgressArgs{Percentage = _downloader.progress * 100});
+                _downloadProgress(null, new DownloadProgressArgs{Percentage = downloader.progress * 100});
             }
 
-            if (_downloader == null)
+            if (downloader == null)
             {
                 if (_downloadError != null)
                 {
@@ -359,16 +360,16 @@ namespace Velvetra.Device.Engine.Unity.Network
 			}
 
 			  
-			yield return _downloader;
+			yield return downloader;
 
-            if (!_downloader.isDone)
+            if (!downloader.isDone)
 			{
 				if (_downloadError != null)
 				{
 					_downloadError(this, new EventArgs());
 				}
 			}
-			else if (_downloader.error != null)
+			else if (downloader.error != null)
 			{
 				if (_downloadError != null)
 				{
@@ -379,9 +380,9 @@ namespace Velvetra.Device.Engine.Unity.Network
 			{
 				// Clones the bytes so the saved copy and the one given to listeners stay apart
 				// from the WWW buffer.
-				byte[] bytes = (byte[])_downloader.bytes.Clone();
+				byte[] bytes = (byte[])downloader.bytes.Clone();
 
-				_fileManager.SaveAsync(_fileName, bytes);
+				_fileManager.SaveAsync(fileName, bytes);
 				_downloader = null;
 				if (_downloadCompleted != null)
 				{
@@ -472,14 +473,13 @@ namespace Velvetra.Device.Engine.Unity.Network
             }
             else
             {
-                // Inside the loop, name is built but not used; path and the check both use the
-                // current bundle.
+                // Removes the bundles cached by earlier versions.
                 for (int i = 0; i < EvritroConstants.BundleVersion; i += 1)
                 {
-                    string name = "Bundles" + EvritroConstants.BundleVersion + "" + i+ ".unity3d";
-                    string path = Application.persistentDataPath + "/" + bundleName;
+                    string name = "Bundles" + i + ".unity3d";
+                    string path = Application.persistentDataPath + "/" + name;
 
-                    if (File.Exists(fullPath))
+                    if (File.Exists(path))
                     {
                         File.Delete(path);
                        
@@ -493,9 +493,9 @@ namespace Velvetra.Device.Engine.Unity.Network
                     Debug.Log("DownloadProgress: " + downloader.progress);
                     yield return null;
                 }
-                // Written without checking downloader.error, so a failed download can be stored
-                // and reused as the cache.
-                File.WriteAllBytes(fullPath, downloader.bytes);
+                // Only a download without error is stored as the cache.
+                if (string.IsNullOrEmpty(downloader.error))
+                    File.WriteAllBytes(fullPath, downloader.bytes);
                 TypedDownloadedResource = downloader.assetBundle;
 
             }
@@ -532,8 +532,8 @@ namespace Velvetra.Device.Engine.Unity.Network
             headers.Add("Content-type", "application/x-www-form-urlencoded");
 
             WWW www = new WWW(url, form.data,headers);
-            // The true flag picks the overload that gunzips the response body.
-            _scene.StartCoroutine(SubmitRequest(www, true));
+            // The flag picks the overload that gunzips the response body when it is set.
+            _scene.StartCoroutine(SubmitRequest(www, useGZipPack));
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace Velvetra.Device.Engine.Unity.Network
         {
             yield return _www;
             if (_getResponseCompleted != null)
-                _getResponseCompleted(null, new NavigationArgs { Uri = new Uri(_www.text) });
+                _getResponseCompleted(null, new NavigationArgs { Uri = new Uri(_www.url) });
         }
 
         public void Close()
