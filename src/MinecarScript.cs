@@ -568,7 +568,7 @@ public class MinecarScript : BaseMono {
 			// spot while swinging.
 			_ropeOffset = _rope.position - T.position;
 			_rope.rigidbody2D.AddForce(Vector2.right * (Controller.SPEED * 300));
-			_lastRopeX = _rope.position.x;
+			_lastRopeX = _rope.localPosition.x;
 			_doubleJumped = false;
 			// This sets the field directly, bypassing the Grounded setter, so grabbing a rope
 			// plays no landing sound or particles.
@@ -712,7 +712,7 @@ public class MinecarScript : BaseMono {
 				// disabled below.
 				col.rigidbody.AddForce(new Vector2(-1,1)*1000);
 				return;
-			}else{
+			}else if(!_invunerable){
 				//If has more than 1 life
 				if(GameManager.Instance.Data.Life > 1){
 					TakeHit();

@@ -128,6 +128,13 @@ public class RunTests : GameTest
         Assert.True(Cart.transform.position.x <= let);
         Touch(rope.Find("Seg1"));
         Assert.Equal(1, Game.Data.Ropes);
+        var rope2 = RopePool.GetRopeToSpawn();
+        rope2.position = new Vector3(8, 3, 0);
+        Touch(rope2.Find("Seg1"));
+        let = Cart.transform.position.x;
+        rope2.Find("Seg8").localPosition = new Vector3(0.5f, 0, 0);
+        EngineHost.Step();
+        Assert.True(Cart.transform.position.x > let);
 
         var seg = RailGroups[0].transform.GetChild(0).collider2D;
         EngineHost.Send(Cart.transform.Find("TopJumpCheck").gameObject, "OnTriggerEnter2D", seg);
@@ -228,8 +235,11 @@ public class RunTests : GameTest
         EngineHost.Send(Object.FindObjectOfType<Spawner>().gameObject, "OnTriggerEnter2D");
         Assert.True(Rocks.small.gameObject.activeSelf);
         EngineHost.Send(Cart, "OnCollisionEnter2D", new Collision2D(Rocks.small.collider2D));
-        Assert.Equal(1, Game.Data.Life);
+        Assert.Equal(2, Game.Data.Life);
         Assert.False(Rocks.small.gameObject.activeSelf);
+        EngineHost.Run(3f);
+        EngineHost.Send(Cart, "OnCollisionEnter2D", new Collision2D(Rocks.small.collider2D));
+        Assert.Equal(1, Game.Data.Life);
         EngineHost.Run(3.5f);
 
         var old = Cart;
