@@ -23,6 +23,7 @@ public class StoreTransitionsManager : MonoBehaviour {
 	public static StoreTransitionsManager Instance;
 	
 	private bool m_mainRootRemoved = false;
+	private GameObject m_btnGetMoreGems;
 
     private StoreWindows	BackScene = StoreWindows.MainMenu;
 	
@@ -31,6 +32,8 @@ public class StoreTransitionsManager : MonoBehaviour {
 	/// </summary>
 	void Awake() {
 		StartCoroutine(NetworkCheck());
+		// Kept from the start: once a check has hidden the button, Find no longer sees it.
+		m_btnGetMoreGems = GameObject.Find("btnGetMoreGems");
 			
 		// Last instance to wake becomes the static Instance.
 		Instance = this;
@@ -281,9 +284,10 @@ public class StoreTransitionsManager : MonoBehaviour {
 		if( string.IsNullOrEmpty( www.error ) )
 		{
 			Debug.Log( "Tem net!" );
+			m_btnGetMoreGems.SetActive(true);
 			
 		} else {
-			GameObject.Find("btnGetMoreGems").SetActive(false);
+			m_btnGetMoreGems.SetActive(false);
 		}
 		
 		// Verifica de x em x segundos a conexão

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using mp;
 using OnePF;
 using UnityEngine;
@@ -383,6 +386,18 @@ public class StoreTests : GameTest
         Assert.Equal(0f, st.store.GetComponent<UIPanel>().alpha);
         // The connectivity check every 5 s requests a real address, which fails here (no network).
         Assert.True(StepUntil(() => !getMoreGems.activeSelf, 6f));
+        // A second offline check, then one that gets through, shows the button again.
+        EngineHost.Run(5.5f);
+        var web = new TcpListener(IPAddress.Loopback, 0);
+        web.Start();
+        web.BeginAcceptTcpClient(r =>
+        {
+            using (var c = web.EndAcceptTcpClient(r))
+                if (c.GetStream().Read(new byte[4096], 0, 4096) > 0) c.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+        }, null);
+        OutsideProxy.Address = new System.Uri("http://" + web.LocalEndpoint + "/");
+        Assert.True(StepUntil(() => getMoreGems.activeSelf, 6f));
+        web.Stop();
         EngineHost.KeyDown(KeyCode.Escape);
         EngineHost.Step();
         Assert.Equal("Menu", Application.loadedLevelName);
