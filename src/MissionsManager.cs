@@ -35,8 +35,8 @@ public class MissionsManager
     }
 
     /// <summary>
-    /// Walks the levels from 1 upwards and picks missions not yet completed at each level, until
-    /// NUM_MISSIONS_IN_PROGRESS are found. The same mission can be picked again at a later level.
+    /// Walks the levels from 1 upwards and picks missions not yet completed at each level and
+    /// not already picked, until NUM_MISSIONS_IN_PROGRESS are found.
     /// </summary>
     public List<Mission> GetNewMissions()
     {
@@ -46,7 +46,7 @@ public class MissionsManager
             for (int j = 0; j < m_missions.Count; j++)
             {
                 Debug.LogWarning("id" + j + " Mission completed level " + m_missions[j].ToString());
-                if (!m_missions[j].CompletedByLevel[i])
+                if (!m_missions[j].CompletedByLevel[i] && !m_ret.Contains(m_missions[j]))
                 {
                     m_missions[j].IsCurrent = true;
                     m_ret.Add(m_missions[j]);

@@ -237,6 +237,11 @@ public class ResultsTests : GameTest
         // The next launch resumes the same current missions.
         Obj("Controller").AddComponent<Controller>();
         Assert.Equal(new[] { 1, 2, 3 }, MissionsManager.Instance.CurrentMissions.Select(m => m.ID));
+
+        // With none current and one mission open at level 1, a launch picks three different ones.
+        for (int i = 0; i < 7; i++) PlayerPrefs.SetString("Mission:" + i, (i == 0 ? 1 : 2) + ":0:False");
+        Obj("Controller").AddComponent<Controller>();
+        Assert.Equal(new[] { 0, 1, 2 }, MissionsManager.Instance.CurrentMissions.Select(m => m.ID));
         Assert.Empty(EngineHost.Errors);
     }
 }
