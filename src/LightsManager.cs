@@ -38,12 +38,15 @@ public class LightsManager : MonoBehaviour
     public void TurnOff()
     {
         IsDark = true;
+        // A fade still running the other way is stopped, or the two would pull against each other.
+        StopAllCoroutines();
         StartCoroutine(ChangeLights(false));
     }
 
     public void TurnOn()
     {
         IsDark = false;
+        StopAllCoroutines();
         StartCoroutine(ChangeLights(true));
     }
 

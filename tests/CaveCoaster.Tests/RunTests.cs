@@ -75,6 +75,12 @@ public class RunTests : GameTest
         Assert.True(Toast.gameObject.activeSelf);
         Assert.InRange(Directional.intensity, 0f, 0.5f);
         Assert.True(Lights.carLight[0].gameObject.activeSelf);
+        // Lit again before the dimming ends (time frozen, the fades run in real time): fully lit.
+        Time.timeScale = 0;
+        Lights.TurnOn();
+        EngineHost.Run(12f);
+        Assert.Equal(1f, Directional.intensity);
+        Time.timeScale = 1;
 
         Controller.SelectCart(Controller.Carts.bike);
         EngineHost.Step();
