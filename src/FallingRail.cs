@@ -26,6 +26,8 @@ public class FallingRail : BaseMono
 		timer = 0;
         shakeTimer = 0;
         shakeMaxTime = 0.3f;
+        // The rail shakes from 0.3 s and falls at 1 s.
+        maxTime = 1;
         // The shake height is always taken from this base value, so the rail jitters around where
         // it started instead of drifting.
         startPos = transform.localPosition.y;

@@ -284,6 +284,11 @@ public class RunTests : GameTest
     public void J5_FallingDiesAndDecliningEndsTheRun()
     {
         Run();
+        var falling = Item("Segment", 0, -3).gameObject.AddComponent<FallingRail>();
+        EngineHost.Run(0.5f);
+        Assert.True(falling.collider2D.enabled && falling.transform.position.y != -3);
+        EngineHost.Run(0.6f);
+        Assert.False(falling.collider2D.enabled);
         Touch(End);
         Die();
         Assert.Null(Cart.GetComponent<MinecarScript>());
