@@ -49,7 +49,7 @@ public static class Comum
 	{
 		if (target.GetComponent(comp.GetType()))
 		{
-			comp.enabled = enabled;
+			(target.GetComponent(comp.GetType()) as Behaviour).enabled = enabled;
 		}
 		for (var i = 0; i < target.childCount; i++)
 		{

@@ -104,6 +104,8 @@ public class GemsToScore : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
 
+        if (onCompleted != null)
+            onCompleted();
     }
 
     IEnumerator GemsToHUD(Vector3 initialPosition, int gemsToSend, Action onCompleted, bool twoSteps)

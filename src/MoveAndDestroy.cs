@@ -24,6 +24,7 @@ public class MoveAndDestroy : MonoBehaviour {
 		m_duration = duration;
 		m_completed = completed;
 		m_data = data;
+		m_gemValue = data is int ? (int)data : 0;
 		switch (type) {
 		case MovementType.random:
 			StartCoroutine(RandomMovement());

@@ -221,6 +221,9 @@ public class ResultsTests : GameTest
         Assert.Equal(new[] { "Swinger", "Grab ropes in one run: 0/3" }, new[] { rows[2].lblTitle.text, rows[2].lblDesc.text });
         Assert.Same(Fresh, rows[2].StatusImage.sprite2D);
         Assert.Equal("1:0:True", PlayerPrefs.GetString("Mission:2"));
+        bool sent = false;
+        gemsToScore.SendGems(Vector3.zero, 2, () => sent = true, GemsToScore.Steps.one);
+        Assert.True(StepUntil(() => sent));
 
         // Resume during the pause before the gems fly credits the reward at once and saves.
         Player.Data = new StageData { GuysPicked = 3 };
