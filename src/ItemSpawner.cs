@@ -116,8 +116,7 @@ public class ItemSpawner : MonoBehaviour
         if (!m_spawnPoints.Any(x => !x.Used))
             return null;
         var all = m_spawnPoints.Where(x => !x.Used).ToList<ItemPlaceHolder>();
-        // Exclusive upper bound means the last free slot is picked only when it is the only one.
-        int index = UnityEngine.Random.Range(0, all.Count-1);
+        int index = UnityEngine.Random.Range(0, all.Count);
         ItemPlaceHolder freeSpaw = all[index];
         return freeSpaw;
     }

@@ -45,8 +45,7 @@ public class LifeManager : MonoBehaviour
     {
         if (m_minersFree.Count == 0)
             return null;
-        // Last free miner is picked only when it is the only one, because of the exclusive bound.
-        MinerOnRail g = m_minersFree[UnityEngine.Random.Range(0, m_minersFree.Count - 1)];
+        MinerOnRail g = m_minersFree[UnityEngine.Random.Range(0, m_minersFree.Count)];
         g.gameObject.SetActive(true);
         // Miner is loaded with the player's current life when it is taken from the pool.
         g.LoadGuy(GameManager.Instance.Data.Life);
