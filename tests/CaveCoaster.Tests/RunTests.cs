@@ -75,6 +75,12 @@ public class RunTests : GameTest
         Assert.True(Toast.gameObject.activeSelf);
         Assert.InRange(Directional.intensity, 0f, 0.5f);
         Assert.True(Lights.carLight[0].gameObject.activeSelf);
+        // Lit again before the dimming ends (time frozen, the fades run in real time): fully lit.
+        Time.timeScale = 0;
+        Lights.TurnOn();
+        EngineHost.Run(12f);
+        Assert.Equal(1f, Directional.intensity);
+        Time.timeScale = 1;
 
         Controller.SelectCart(Controller.Carts.bike);
         EngineHost.Step();
@@ -128,6 +134,13 @@ public class RunTests : GameTest
         Assert.True(Cart.transform.position.x <= let);
         Touch(rope.Find("Seg1"));
         Assert.Equal(1, Game.Data.Ropes);
+        var rope2 = RopePool.GetRopeToSpawn();
+        rope2.position = new Vector3(8, 3, 0);
+        Touch(rope2.Find("Seg1"));
+        let = Cart.transform.position.x;
+        rope2.Find("Seg8").localPosition = new Vector3(0.5f, 0, 0);
+        EngineHost.Step();
+        Assert.True(Cart.transform.position.x > let);
 
         var seg = RailGroups[0].transform.GetChild(0).collider2D;
         EngineHost.Send(Cart.transform.Find("TopJumpCheck").gameObject, "OnTriggerEnter2D", seg);
@@ -228,8 +241,11 @@ public class RunTests : GameTest
         EngineHost.Send(Object.FindObjectOfType<Spawner>().gameObject, "OnTriggerEnter2D");
         Assert.True(Rocks.small.gameObject.activeSelf);
         EngineHost.Send(Cart, "OnCollisionEnter2D", new Collision2D(Rocks.small.collider2D));
-        Assert.Equal(1, Game.Data.Life);
+        Assert.Equal(2, Game.Data.Life);
         Assert.False(Rocks.small.gameObject.activeSelf);
+        EngineHost.Run(3f);
+        EngineHost.Send(Cart, "OnCollisionEnter2D", new Collision2D(Rocks.small.collider2D));
+        Assert.Equal(1, Game.Data.Life);
         EngineHost.Run(3.5f);
 
         var old = Cart;
@@ -268,6 +284,11 @@ public class RunTests : GameTest
     public void J5_FallingDiesAndDecliningEndsTheRun()
     {
         Run();
+        var falling = Item("Segment", 0, -3).gameObject.AddComponent<FallingRail>();
+        EngineHost.Run(0.5f);
+        Assert.True(falling.collider2D.enabled && falling.transform.position.y != -3);
+        EngineHost.Run(0.6f);
+        Assert.False(falling.collider2D.enabled);
         Touch(End);
         Die();
         Assert.Null(Cart.GetComponent<MinecarScript>());
