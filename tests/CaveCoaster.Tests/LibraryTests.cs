@@ -183,7 +183,7 @@ public class LibraryTests : GameTest
         status.OnGetPreAuthTokenStatus += (s, e) => statuses.Add(e);
         status.GetStatus(token.PreAuthToken);
         Assert.True(StepUntil(() => statuses.Count > 0));
-        Assert.Equal(ServicesServer.Pending, (int)statuses[0].IdReturnCode);
+        Assert.Equal(ServicesServer.Pending, (int)statuses.Single().IdReturnCode);
         Assert.False(File.Exists(Saved("auth.evritro")));
 
         var signIn = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { { "email", account.Email }, { "password", account.Password } });
@@ -196,6 +196,24 @@ public class LibraryTests : GameTest
         Assert.Equal(account.Email, statuses[0].VelvetraIdInfo.Email);
         Assert.Equal(account.AuthToken, statuses[0].VelvetraIdInfo.AuthToken);
         Assert.True(File.Exists(Saved("auth.evritro")));
+
+        // Another request's failure leaves the status waiting for its own reply; unreachable, both fail.
+        statuses.Clear();
+        Constants.Service_State = ServicesState.Default;
+        new PreAuthToken().GetPreAuthToken();
+        Constants.Service_State = ServicesState.Local;
+        status.GetStatus(token.PreAuthToken);
+        Assert.True(StepUntil(() => statuses.Count > 0));
+        Assert.Equal(IdReturnCode.RC_SUCCESS, statuses.Single().IdReturnCode);
+        token = null;
+        statuses.Clear();
+        Constants.Service_State = ServicesState.Default;
+        preAuth.GetPreAuthToken();
+        status.GetStatus("unknown");
+        Constants.Service_State = ServicesState.Local;
+        Assert.True(StepUntil(() => token != null && statuses.Count > 0));
+        Assert.NotEqual(IdReturnCode.RC_SUCCESS, token.IdReturnCode);
+        Assert.NotEqual(IdReturnCode.RC_SUCCESS, statuses.Single().IdReturnCode);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -238,16 +256,42 @@ public class LibraryTests : GameTest
         var ads = new VelvetraADManager(EvritroConstants.VelvetraServicesVersion, ManagerHelper.Network, ManagerHelper.Serialization);
         RetrieveAdArgs ad = null;
         ads.OnGetAdCompleted += (s, e) => ad = e;
-        ads.GetAdAsync(new RetrieveAdRequest
+        var ask = new RetrieveAdRequest
         {
             ProductKey = EvritroConstants.ProductKey, AdIndex = 3, DeviceTypeCode = EvritroConstants.DeviceTypeCode,
             DeviceString = ManagerHelper.Hardware.ID, DeviceWidth = Screen.width, DeviceHeight = Screen.height, ClientVersion = EvritroConstants.ClientVersion
-        });
+        };
+        ads.GetAdAsync(ask);
         Assert.True(StepUntil(() => ad != null));
         Assert.Equal((0, 3, EvritroConstants.ProductKey), (ad.AdReturnCode, ad.AdIndex, ad.TargetKey));
         var request = Server.AdRequests.ToArray().Last();
         Assert.Equal(("3", Screen.width.ToString()), (request["adIndex"], request["deviceWidth"]));
         Assert.Equal("ad" + Server.AdRequests.Count, ad.PubId);
+
+        // Two slots asked after another request on the shared manager: one ad each, in its slot.
+        var slots = new List<int>();
+        ads.OnGetAdCompleted += (s, e) => slots.Add(e.AdIndex);
+        new PreAuthToken().GetPreAuthToken();
+        ask.AdIndex = 1;
+        ads.GetAdAsync(ask);
+        ask.AdIndex = 2;
+        ads.GetAdAsync(ask);
+        Assert.True(StepUntil(() => slots.Count >= 2));
+        EngineHost.Run(0.2f);
+        Assert.Equal(new[] { 1, 2 }, slots);
+
+        // A failed request is reported and leaves no handler to answer the next reply twice.
+        string failed = null;
+        ads.OnGetAdError += (s, e) => failed = e.Message;
+        Constants.Service_State = ServicesState.Default;
+        ads.GetAdAsync(ask);
+        Constants.Service_State = ServicesState.Local;
+        Assert.True(StepUntil(() => failed != null));
+        slots.Clear();
+        ads.GetAdAsync(ask);
+        Assert.True(StepUntil(() => slots.Count > 0));
+        EngineHost.Run(0.2f);
+        Assert.Single(slots);
         Assert.Empty(EngineHost.Errors);
     }
 
@@ -281,6 +325,21 @@ public class LibraryTests : GameTest
         Assert.True(StepUntil(() => responses > 0));
         EngineHost.Run(0.2f);
         Assert.Equal(1, responses);
+
+        // An order asked after another request gets its own reply; unreachable, no order and unpaid.
+        order = null;
+        new PreAuthToken().GetPreAuthToken();
+        pay.CreateOrder(2, 199, "gem_tier_01", "store");
+        Assert.True(StepUntil(() => order != null));
+        Assert.Equal(0, order.ReturnCode);
+        order = null;
+        paid = null;
+        Constants.Service_State = ServicesState.Default;
+        pay.CreateOrder(2, 199, "gem_tier_01", "store");
+        pay.ConfirmOrder(held.Key, "signed");
+        Constants.Service_State = ServicesState.Local;
+        Assert.True(StepUntil(() => order != null && paid != null));
+        Assert.Equal((-1, false), (order.ReturnCode, paid.Value));
         Assert.Empty(EngineHost.Errors);
     }
 

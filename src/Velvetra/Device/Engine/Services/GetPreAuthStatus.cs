@@ -69,15 +69,22 @@ namespace Velvetra.Device.Engine.Services
 
         #region Component Events
         /// <summary>
-        /// On a network error both handlers are detached so they do not stay on the shared network
-        /// manager.
+        /// Errors for other URLs are skipped. On this request's network error both handlers are
+        /// detached so they do not stay on the shared network manager, and subscribers get
+        /// IdReturnCode -1 (not a success) with the error text as Message.
         /// </summary>
         private void Network_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("GetPreAuthStatus"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -=
                 new GetStringCompleted(Network_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError -=
                 new GetStringError(Network_OnGetStringError);
+
+            if (_getPreAuthToken != null)
+                _getPreAuthToken(this, new GetPreAuthTokenStatusArgs { IdReturnCode = (IdReturnCode)(-1), Message = e.Value });
         }
 
         /// <summary>
@@ -126,10 +133,11 @@ namespace Velvetra.Device.Engine.Services
                     ManagerHelper.File.SaveAsync("auth.evritro", Encoding.UTF8.GetBytes(ManagerHelper.Cryptography.EncryptString(e.Value)));
                     break;
 
+                // Any other code is reported once, with its message only.
                 default:
 
                     _getPreAuthToken(this, preAuthTokenStatusArgs);
-                    break;
+                    return;
             }
 
             // Preatuh token
@@ -159,8 +167,7 @@ namespace Velvetra.Device.Engine.Services
                     velvetraIdInfo = (Dictionary<string, object>)deserializedValue["VelvetraIdInfo"];
             }
 
-            // The parser indexes every field directly, so an empty or incomplete VelvetraIdInfo
-            // throws KeyNotFoundException here.
+            // A field missing from VelvetraIdInfo becomes an empty string, like a null one.
             preAuthTokenStatusArgs.VelvetraIdInfo = ParseVelvetraIdInfo(velvetraIDKey, velvetraIdInfo);
 
             _getPreAuthToken(this, preAuthTokenStatusArgs);
@@ -169,57 +176,57 @@ namespace Velvetra.Device.Engine.Services
 
         #region PrivateMethods
         /// <summary>
-        /// Builds account details from the VelvetraIdInfo object; every listed key must be present,
-        /// and a null value becomes an empty string.
+        /// Builds account details from the VelvetraIdInfo object; a missing or null value becomes
+        /// an empty string.
         /// </summary>
         private VelvetraIDInfo ParseVelvetraIdInfo(string velvetraIDKey, Dictionary<string, object> deserializedValue)
         {
             Dictionary<string, object> item = deserializedValue;
 
             // Email
-            string email = item["Email"] == null ? string.Empty : item["Email"].ToString();
+            string email = !item.ContainsKey("Email") || item["Email"] == null ? string.Empty : item["Email"].ToString();
 
             // Name
-            string name = item["Name"] == null ? string.Empty : item["Name"].ToString();
+            string name = !item.ContainsKey("Name") || item["Name"] == null ? string.Empty : item["Name"].ToString();
 
             // UserName
-            string userName = item["UserName"] == null ? string.Empty : item["UserName"].ToString();
+            string userName = !item.ContainsKey("UserName") || item["UserName"] == null ? string.Empty : item["UserName"].ToString();
 
             // FacebookId
-            string facebookId = item["FacebookId"] == null ? string.Empty : item["FacebookId"].ToString();
+            string facebookId = !item.ContainsKey("FacebookId") || item["FacebookId"] == null ? string.Empty : item["FacebookId"].ToString();
 
             // BirthDate
-            string birthDate = item["BirthDate"] == null ? string.Empty : item["BirthDate"].ToString();
+            string birthDate = !item.ContainsKey("BirthDate") || item["BirthDate"] == null ? string.Empty : item["BirthDate"].ToString();
 
             // Gender
-            string gender = item["Gender"] == null ? string.Empty : item["Gender"].ToString();
+            string gender = !item.ContainsKey("Gender") || item["Gender"] == null ? string.Empty : item["Gender"].ToString();
 
             // Phone
-            string phone = item["Phone"] == null ? string.Empty : item["Phone"].ToString();
+            string phone = !item.ContainsKey("Phone") || item["Phone"] == null ? string.Empty : item["Phone"].ToString();
 
             // ZipCode
-            string zipCode = item["ZipCode"] == null ? string.Empty : item["ZipCode"].ToString();
+            string zipCode = !item.ContainsKey("ZipCode") || item["ZipCode"] == null ? string.Empty : item["ZipCode"].ToString();
 
             // Address
-            string address = item["Address"] == null ? string.Empty : item["Address"].ToString();
+            string address = !item.ContainsKey("Address") || item["Address"] == null ? string.Empty : item["Address"].ToString();
 
             // AddressNumber
-            string addressNumber = item["AddressNumber"] == null ? string.Empty : item["AddressNumber"].ToString();
+            string addressNumber = !item.ContainsKey("AddressNumber") || item["AddressNumber"] == null ? string.Empty : item["AddressNumber"].ToString();
 
             // Neighborhood
-            string neighborhood = item["Neighborhood"] == null ? string.Empty : item["Neighborhood"].ToString();
+            string neighborhood = !item.ContainsKey("Neighborhood") || item["Neighborhood"] == null ? string.Empty : item["Neighborhood"].ToString();
 
             // State
-            string state = item["State"] == null ? string.Empty : item["State"].ToString();
+            string state = !item.ContainsKey("State") || item["State"] == null ? string.Empty : item["State"].ToString();
 
             // City
-            string city = item["City"] == null ? string.Empty : item["City"].ToString();
+            string city = !item.ContainsKey("City") || item["City"] == null ? string.Empty : item["City"].ToString();
 
             // AuthToken
-            string authToken = item["AuthToken"] == null ? string.Empty : item["AuthToken"].ToString();
+            string authToken = !item.ContainsKey("AuthToken") || item["AuthToken"] == null ? string.Empty : item["AuthToken"].ToString();
 
             // Picture
-            string picture = item["Picture"] == null ? string.Empty : item["Picture"].ToString();
+            string picture = !item.ContainsKey("Picture") || item["Picture"] == null ? string.Empty : item["Picture"].ToString();
 
             VelvetraIDInfo velvetraIDInfo = new VelvetraIDInfo
             {

@@ -48,7 +48,12 @@ namespace Velvetra.Device.Engine.Services
             parameters.Add("deviceString", ManagerHelper.Hardware.ID);
             parameters.Add("clientVersion", EvritroConstants.ClientVersion);
 
-            // The handlers are attached before sending so that an early reply is not missed.
+            // The handlers are attached before sending so that an early reply is not missed, and
+            // only once however many requests are pending.
+            ManagerHelper.Network.OnGetStringCompleted -=
+                new GetStringCompleted(Network_OnGetStringCompleted);
+            ManagerHelper.Network.OnGetStringError -=
+               new GetStringError(Network_OnGetStringError);
             ManagerHelper.Network.OnGetStringCompleted +=
                 new GetStringCompleted(Network_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError +=
@@ -62,18 +67,21 @@ namespace Velvetra.Device.Engine.Services
 
         #region Component Events
         /// <summary>
-        /// On a network error, subscribers get an empty PreAuthTokenArgs; IdReturnCode keeps the
-        /// enum's default value and the strings are null.
+        /// Errors for other URLs are skipped. On this request's network error, subscribers get
+        /// IdReturnCode -1 (not a success) and the error text as Message; the token strings are null.
         /// </summary>
         private void Network_OnGetStringError(object sender, GetStringArgs e)
         {
+            if (!e.Url.Contains("GetPreAuthToken"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -=
                 new GetStringCompleted(Network_OnGetStringCompleted);
             ManagerHelper.Network.OnGetStringError -=
                 new GetStringError(Network_OnGetStringError);
 
             if (_getPreAuthToken != null)
-                _getPreAuthToken(this, new PreAuthTokenArgs());
+                _getPreAuthToken(this, new PreAuthTokenArgs { IdReturnCode = (IdReturnCode)(-1), Message = e.Value });
         }
 
         private void Network_OnGetStringCompleted(object sender, GetStringArgs e)
@@ -109,14 +117,15 @@ namespace Velvetra.Device.Engine.Services
             IdReturnCode idReturnCode_ = idReturnCode;
             switch (idReturnCode_)
             {
-                // Success is reported only after the token fields below are filled in.
+                // Success is reported only after the token fields below are filled in; any other
+                // code is reported once, with its message only.
                 case IdReturnCode.RC_SUCCESS:
                     break;
 
                 default:
 
                     _getPreAuthToken(this, preAuthTokenArgs);                    
-                    break;
+                    return;
             }
 
             string preAuthToken = string.Empty;

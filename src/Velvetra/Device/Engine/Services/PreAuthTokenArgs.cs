@@ -3,8 +3,8 @@ namespace Velvetra.Device.Engine.Services
     using System;
 
     /// <summary>
-    /// Result of a pre-authorization token request; every field stays at its default on a network
-    /// error.
+    /// Result of a pre-authorization token request; on a network error IdReturnCode is -1, Message
+    /// the error text and the other fields stay null.
     /// </summary>
     public class PreAuthTokenArgs: EventArgs
     {

@@ -2,6 +2,7 @@ namespace Velvetra.Device.Engine.Services
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
 
     using UnityEngine;
 
@@ -43,10 +44,9 @@ namespace Velvetra.Device.Engine.Services
         private GetAdError _getAdError;
         private string _lastUrl;
         /// <summary>
-        /// Only one index is stored, so a newer request overwrites it before an older reply is
-        /// reported.
+        /// One index per pending request, oldest first; replies arrive in request order.
         /// </summary>
-        private int _adIndex;
+        private Queue<int> _adIndexes = new Queue<int>();
         #endregion PrivateFields
 
         #region Constructor
@@ -63,7 +63,10 @@ namespace Velvetra.Device.Engine.Services
         /// </summary>
         public void GetAdAsync(RetrieveAdRequest request)
         {
-            _adIndex = request.AdIndex;
+            // The handlers are attached once, however many requests are pending.
+            _adIndexes.Enqueue(request.AdIndex);
+            _networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
+            _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
             _networkManager.OnGetStringCompleted += new GetStringCompleted(_networkManager_OnGetStringCompleted);
             _networkManager.OnGetStringError += new GetStringError(_networkManager_OnGetStringError);
 
@@ -77,9 +80,9 @@ namespace Velvetra.Device.Engine.Services
             parameters.Add("deviceWidth", request.DeviceWidth.ToString());
             parameters.Add("deviceHeight", request.DeviceHeight.ToString());
             // Coordinates come from the request's GeolocationPosition and are formatted with the
-            // current culture.
-            parameters.Add("latitude", request.GeolocationPosition.Latitude.ToString());
-            parameters.Add("longitude", request.GeolocationPosition.Longitude.ToString());
+            // invariant culture.
+            parameters.Add("latitude", request.GeolocationPosition.Latitude.ToString(CultureInfo.InvariantCulture));
+            parameters.Add("longitude", request.GeolocationPosition.Longitude.ToString(CultureInfo.InvariantCulture));
             parameters.Add("clientVersion", request.ClientVersion);
 
             // The URL is stored so the reply handler can tell this reply apart from other traffic
@@ -96,8 +99,10 @@ namespace Velvetra.Device.Engine.Services
         /// </summary>
         public void GetAdAsync(RetrieveAdRequest request, INetworkManager networkManager)
         {
-            _adIndex = request.AdIndex;
+            _adIndexes.Enqueue(request.AdIndex);
             _networkManager = networkManager;
+            networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
+            networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
             networkManager.OnGetStringCompleted += new GetStringCompleted(_networkManager_OnGetStringCompleted);
             networkManager.OnGetStringError += new GetStringError(_networkManager_OnGetStringError);
 
@@ -110,8 +115,8 @@ namespace Velvetra.Device.Engine.Services
             parameters.Add("deviceString", request.DeviceString);
             parameters.Add("deviceWidth", request.DeviceWidth.ToString());
             parameters.Add("deviceHeight", request.DeviceHeight.ToString());
-            parameters.Add("latitude", request.GeolocationPosition.Latitude.ToString());
-            parameters.Add("longitude", request.GeolocationPosition.Longitude.ToString());
+            parameters.Add("latitude", request.GeolocationPosition.Latitude.ToString(CultureInfo.InvariantCulture));
+            parameters.Add("longitude", request.GeolocationPosition.Longitude.ToString(CultureInfo.InvariantCulture));
             parameters.Add("clientVersion", request.ClientVersion);
 
             _lastUrl = Constants.URI_AD_RETRIEVE.Replace("{0}", _version.ToString());
@@ -122,38 +127,50 @@ namespace Velvetra.Device.Engine.Services
 
         #region ComponentEnvironment
         /// <summary>
-        /// Only the error handler is detached here; the network error text is passed on as Message.
+        /// Errors for other URLs are skipped; the last pending request detaches both handlers. The
+        /// network error text is passed on as Message.
         /// </summary>
         private void _networkManager_OnGetStringError(object sender, GetStringArgs e)
         {
-            _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
+            if (e.Url != _lastUrl)
+                return;
+
+            int adIndex = _adIndexes.Dequeue();
+            if (_adIndexes.Count == 0)
+            {
+                _networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
+                _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
+            }
             if (_getAdError != null)
             {
                 _getAdError(this, new RetrieveAdArgs
                 {
+                    AdIndex = adIndex,
                     Message = e.Value
                 });
             }
         }
 
         /// <summary>
-        /// The handlers are detached before the URL check, so a reply for another URL also ends the
-        /// wait.
+        /// Replies for other URLs are skipped and leave the handlers attached; the last pending
+        /// request detaches both.
         /// </summary>
         private void _networkManager_OnGetStringCompleted(object sender, GetStringArgs e)
         {
-            _networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
-            _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
-
             if (e.Url != _lastUrl)
                 return;
 
-            // Only replies that contain "AdReturn" are parsed; any other reply raises no event.
-            if (!string.IsNullOrEmpty(e.Value) && e.Value.Contains("AdReturn"))
+            int adIndex = _adIndexes.Dequeue();
+            if (_adIndexes.Count == 0)
             {
                 _networkManager.OnGetStringCompleted -= new GetStringCompleted(_networkManager_OnGetStringCompleted);
                 _networkManager.OnGetStringError -= new GetStringError(_networkManager_OnGetStringError);
+            }
 
+            // Only replies that contain "AdReturn" are parsed; any other reply is reported as an
+            // error.
+            if (!string.IsNullOrEmpty(e.Value) && e.Value.Contains("AdReturn"))
+            {
                 if (_getAdCompleted != null && !string.IsNullOrEmpty(e.Value))
                 {
                     try
@@ -189,7 +206,7 @@ namespace Velvetra.Device.Engine.Services
 
                             _getAdCompleted(this, new RetrieveAdArgs
                             {
-                                AdIndex = _adIndex,
+                                AdIndex = adIndex,
                                 AdReturnCode = adReturnCode,
                                 AdTargetType = adTargetType,
                                 AdSource = adSource,
@@ -206,7 +223,7 @@ namespace Velvetra.Device.Engine.Services
                             // empty ad fields and the service message.
                             _getAdCompleted(this, new RetrieveAdArgs
                             {   
-                                AdIndex = _adIndex,
+                                AdIndex = adIndex,
                                 AdReturnCode = adReturnCode,
                                 AdTargetType = 0,
                                 AdSource = 0,
@@ -220,20 +237,32 @@ namespace Velvetra.Device.Engine.Services
                     }
                     catch (Exception ex)
                     {
-                        _getAdCompleted(this, new RetrieveAdArgs
-                        {   
-                            AdIndex = _adIndex,
-                            AdReturnCode = 0,
-                            AdTargetType = 0,
-                            AdSource = 0,
-                            ImageUrl = string.Empty,
-                            Message = ex.Message,
-                            PubId = string.Empty,
-                            TargetKey = string.Empty,
-                            JsonString = e.Value
-                        });
+                        // A reply that fails to parse is reported as an error, not as an ad.
+                        if (_getAdError != null)
+                        {
+                            _getAdError(this, new RetrieveAdArgs
+                            {   
+                                AdIndex = adIndex,
+                                AdReturnCode = 0,
+                                AdTargetType = 0,
+                                AdSource = 0,
+                                ImageUrl = string.Empty,
+                                Message = ex.Message,
+                                PubId = string.Empty,
+                                TargetKey = string.Empty,
+                                JsonString = e.Value
+                            });
+                        }
                     }
                 }
+            }
+            else if (_getAdError != null)
+            {
+                _getAdError(this, new RetrieveAdArgs
+                {
+                    AdIndex = adIndex,
+                    Message = e.Value
+                });
             }
         }
         #endregion ComponentEnvironment

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Velvetra.Device.Engine.Services {
     /// <summary>
@@ -27,8 +28,9 @@ namespace Velvetra.Device.Engine.Services {
         }
 
         /// <summary>
-        /// Both reply handlers detach both network subscriptions, so one reply ends the listening
-        /// for this request, whether it succeeds or fails.
+        /// Both reply handlers skip replies and errors for other URLs and detach both network
+        /// subscriptions on their own, so one reply ends the listening for this request, whether it
+        /// succeeds or fails.
         /// </summary>
         public void CreateOrder(int evritroPayTypeCode, int amount, string productItem, string broker)
         {
@@ -41,8 +43,8 @@ namespace Velvetra.Device.Engine.Services {
             postValues.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
             postValues.Add("deviceString", ManagerHelper.Hardware.ID);
             postValues.Add("clientVersion", EvritroConstants.ClientVersion);
-            postValues.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-            postValues.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+            postValues.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+            postValues.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
             postValues.Add("evritroPayTypeCode", evritroPayTypeCode.ToString());
             postValues.Add("amount", amount.ToString());
             postValues.Add("evritroPayBrokerKey", broker);
@@ -73,8 +75,8 @@ namespace Velvetra.Device.Engine.Services {
             postValues.Add("deviceTypeCode", EvritroConstants.DeviceTypeCode.ToString());
             postValues.Add("deviceString", ManagerHelper.Hardware.ID);
             postValues.Add("clientVersion", EvritroConstants.ClientVersion);
-            postValues.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString());
-            postValues.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString());
+            postValues.Add("latitude", ManagerHelper.Geolocation.Position.Latitude.ToString(CultureInfo.InvariantCulture));
+            postValues.Add("longitude", ManagerHelper.Geolocation.Position.Longitude.ToString(CultureInfo.InvariantCulture));
 
             postValues.Add("velvetraIdKey", ManagerHelper.VelvetraID.CurrentUser.VelvetraIDKey);
             postValues.Add("authToken", ManagerHelper.VelvetraID.CurrentUser.AuthToken);
@@ -96,6 +98,9 @@ namespace Velvetra.Device.Engine.Services {
         /// </summary>
         private void Network_Confirm_OnGetStringCompleted(object sender, Network.GetStringArgs e)
         {
+            if (!e.Url.Contains("confirmorder"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= Network_Confirm_OnGetStringCompleted;
             ManagerHelper.Network.OnGetStringError -= Network_Confirm_OnGetStringError;
 
@@ -108,16 +113,25 @@ namespace Velvetra.Device.Engine.Services {
         }
 
         /// <summary>
-        /// A network error raises no confirm event, so listeners get no callback for this request.
+        /// A network error is reported as not paid.
         /// </summary>
         private void Network_Confirm_OnGetStringError(object sender, Network.GetStringArgs e)
         {
+            if (!e.Url.Contains("confirmorder"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= Network_Confirm_OnGetStringCompleted;
             ManagerHelper.Network.OnGetStringError -= Network_Confirm_OnGetStringError;
+
+            if (__confirmOrderCompleted != null)
+                __confirmOrderCompleted(this, false);
         }
 
         private void Network_OnGetStringCompleted(object sender, Network.GetStringArgs e)
         {
+            if (!e.Url.Contains("createorder"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= Network_OnGetStringCompleted;
             ManagerHelper.Network.OnGetStringError -= Network_OnGetStringError;
 
@@ -135,12 +149,18 @@ namespace Velvetra.Device.Engine.Services {
         }
 
         /// <summary>
-        /// A network error raises no create event, so listeners get no callback for this request.
+        /// A network error is reported as a create event with ReturnCode -1 and no order key.
         /// </summary>
         private void Network_OnGetStringError(object sender, Network.GetStringArgs e)
         {
+            if (!e.Url.Contains("createorder"))
+                return;
+
             ManagerHelper.Network.OnGetStringCompleted -= Network_OnGetStringCompleted;
             ManagerHelper.Network.OnGetStringError -= Network_OnGetStringError;
+
+            if (_createOrderCompleted != null)
+                _createOrderCompleted(this, new CreateOrderResponseArgs() { ReturnCode = -1, EvritroPayOrderKey = string.Empty });
         }
 
     }
