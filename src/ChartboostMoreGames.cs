@@ -285,8 +285,7 @@ public class ChartboostMoreGames : MonoBehaviour
     /// </summary>
     private BoxCollider[] GetAllColliders()
     {
-        BoxCollider[] col = FindObjectsOfType<BoxCollider>();
-        return col;
+        return FindObjectsOfType<BoxCollider>();
     }
 
     /// <summary>
