@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class FallingCharacter : BaseMono 
 {
-    Vector2 initialVelocity;
+    Vector2 velocity;
     float gravity;
     float previousTime;
     
@@ -14,7 +14,7 @@ public class FallingCharacter : BaseMono
         Random.seed++;
 		Random.seed++;
 		
-		initialVelocity = new Vector2(-0.5f, 1.0f);
+		velocity = new Vector2(-0.5f, 1.0f);
 		
 		gravity = 0.8f;
 
@@ -28,12 +28,12 @@ public class FallingCharacter : BaseMono
 
         // Real time ignores Time.timeScale, so the character keeps moving while the game is
         // paused.
-        T.position += new Vector3(initialVelocity.x, initialVelocity.y, 0) * (Time.realtimeSinceStartup - previousTime);
+        T.position += new Vector3(velocity.x, velocity.y, 0) * (Time.realtimeSinceStartup - previousTime);
 
         previousTime = Time.realtimeSinceStartup;
 		
         // Gravity is applied once per frame, not per second. After 60 frames the y velocity is 1.0
         // - 60 * 0.8 = -47.
-        initialVelocity = initialVelocity - (Vector2.up * gravity);
+        velocity = velocity - (Vector2.up * gravity);
     }
 }
