@@ -52,16 +52,16 @@ public class CarouselJewelControl : MonoBehaviour
         {
             foreach (var item in _objsToControl)
             {
-                float num = 0;
-                // num is the absolute world x, so scale depends on distance from zero, not from
+                float absX = 0;
+                // absX is the absolute world x, so scale depends on distance from zero, not from
                 // Center.
                 if (item.transform.position.x < 0)
                 {
-                    num = item.transform.position.x * -1;
+                    absX = item.transform.position.x * -1;
                 }
                 else
                 {
-                    num = item.transform.position.x;
+                    absX = item.transform.position.x;
                 }
                 var index = _objsToControl.IndexOf(item);
                 // Within 0.2 world units of Center counts as selected, and its depth of 3 draws it
@@ -85,7 +85,7 @@ public class CarouselJewelControl : MonoBehaviour
                 }
 
                 // Example: MiddleSize 0.5 at x 0.3 gives scale 1.2. At x 1.5 the scale is 0.
-                item.transform.localScale = new Vector2(MiddleSize - num + 1, MiddleSize - num + 1);
+                item.transform.localScale = new Vector2(MiddleSize - absX + 1, MiddleSize - absX + 1);
 
             }
         }

@@ -40,14 +40,14 @@ public class ControlCarousel : MonoBehaviour
         {
             foreach (var item in _objsToControl)
             {
-                float num = 0;
+                float absX = 0;
                 if (item.transform.position.x < 0)
                 {
-                    num = item.transform.position.x * -1;
+                    absX = item.transform.position.x * -1;
                 }
                 else
                 {
-                    num = item.transform.position.x;
+                    absX = item.transform.position.x;
                 }
                 // The widget, alpha and item lists share this index order.
                 var index = _objsToControl.IndexOf(item);
@@ -70,7 +70,7 @@ public class ControlCarousel : MonoBehaviour
                 }
 
                 // Example: MiddleSize 0.5 at x 0.3 gives scale 1.2.
-                item.transform.localScale = new Vector2(MiddleSize - num + 1, MiddleSize - num + 1);
+                item.transform.localScale = new Vector2(MiddleSize - absX + 1, MiddleSize - absX + 1);
 
             }
         }
