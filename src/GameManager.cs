@@ -430,8 +430,8 @@ public class GameManager : MonoBehaviour
     {
         // Each gem is worth the current life value, and the run's stage count grows by the same
         // amount.
-        Data.Gems += (int)Data.Life;
-        Data.StageGems += (int)Data.Life;
+        Data.Gems += Data.Life;
+        Data.StageGems += Data.Life;
         DataAnalytics.NumberGems++;
         CheckBigGems();
     }
