@@ -117,8 +117,7 @@ public class ItemSpawner : MonoBehaviour
             return null;
         var all = m_spawnPoints.Where(x => !x.Used).ToList<ItemPlaceHolder>();
         int index = UnityEngine.Random.Range(0, all.Count);
-        ItemPlaceHolder freeSpaw = all[index];
-        return freeSpaw;
+        return all[index];
     }
 
     private SpawnObjects SortSpawn()

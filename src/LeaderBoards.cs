@@ -260,7 +260,6 @@ public class LeaderBoards : MonoBehaviour
         minutes = ((int)currentTime) / 60;
         seconds = ((int)currentTime) % 60;
 
-        string txt = minutes + " : " + seconds;
-        return txt;
+        return minutes + " : " + seconds;
     }
 }
