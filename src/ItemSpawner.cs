@@ -18,9 +18,9 @@ public class ItemSpawner : MonoBehaviour
 
     public void Spawn()
     {
-        SpawnObjects obj = SortSpawn();
+        SpawnObjects itemToSpawn = SortSpawn();
 
-        switch (obj)
+        switch (itemToSpawn)
         {
             case SpawnObjects.gems:
                 SpanwGems();
@@ -32,7 +32,7 @@ public class ItemSpawner : MonoBehaviour
             case SpawnObjects.wreckedCart:
             case SpawnObjects.toolsBarrels:
             case SpawnObjects.railBarrier:
-                SpawnObstacle(obj);
+                SpawnObstacle(itemToSpawn);
                 break;
             case SpawnObjects.fallingRails:
                 SpawnFallingRails();
@@ -75,12 +75,12 @@ public class ItemSpawner : MonoBehaviour
             ropeSpawned.position.z);
     }
 
-    private void SpawnObstacle(SpawnObjects obj)
+    private void SpawnObstacle(SpawnObjects itemToSpawn)
     {
         var spwPoint = GetFreePoint();
         if (spwPoint == null)
             return;
-        Transform obstacle = ObstacleManager.Instance.GetObstacle(obj);
+        Transform obstacle = ObstacleManager.Instance.GetObstacle(itemToSpawn);
 
         if (obstacle == null)
             return;
@@ -175,13 +175,13 @@ public class ItemSpawner : MonoBehaviour
         var spwPoint = GetFreePoint();
         if (spwPoint == null)
             return;
-        Transform obj = BigGemManager.Instance.GetBigGemToSpawn();
+        Transform bigGem = BigGemManager.Instance.GetBigGemToSpawn();
 
-        if (obj == null)
+        if (bigGem == null)
             return;
 
-        obj.transform.position = new Vector3(spwPoint.transform.position.x, spwPoint.transform.position.y + 2,
-            obj.transform.position.z);
-        obj.gameObject.SetActive(true);
+        bigGem.transform.position = new Vector3(spwPoint.transform.position.x, spwPoint.transform.position.y + 2,
+            bigGem.transform.position.z);
+        bigGem.gameObject.SetActive(true);
     }
 }
