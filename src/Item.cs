@@ -46,9 +46,9 @@ public class Item : MonoBehaviour
         }
     }
 
-    private void callback(ConfirmOption obj)
+    private void callback(ConfirmOption option)
     {
-        switch (obj)
+        switch (option)
         {
             case ConfirmOption.none:
                 break;
