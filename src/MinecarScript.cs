@@ -21,7 +21,7 @@ public class MinecarScript : BaseMono {
 				if(rigidbody2D.velocity.y < -15 && Controller.SelectedCart () != Controller.Carts.spaceShip)
                 {
                     Instantiate((GameObject)Resources.Load("Prefabs/ParticlesRail"), T.position, Quaternion.identity);
-                    AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/sfx_aterrisagem_trilho"), AudioController.SoundType.SoundEffect2D, 0.2f);
+                    AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/sfx_aterrisagem_trilho"), AudioController.SoundType.SoundEffect2D, 0.2f);
                 }
 			}
 		}
@@ -515,9 +515,9 @@ public class MinecarScript : BaseMono {
 			GameManager.Instance.Data.Life++;
 
             if (GameManager.Instance.Data.Life == Controller.MAX_LIFE)
-                AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/som_pega_personagem3"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/som_pega_personagem3"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
             else
-                AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/som_pega_personagem2"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/som_pega_personagem2"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
 		}
 
 		//Check if there are miners sitting on the rail to add them
@@ -538,7 +538,7 @@ public class MinecarScript : BaseMono {
 
 	IEnumerator HandleDiamont(Collider2D col){
 		yield return true;
-		AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/som_pega_diamates"), AudioController.SoundType.SoundEffect2D, 1f);
+		AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/som_pega_diamates"), AudioController.SoundType.SoundEffect2D, 1f);
 
 		//Setar aqui quanto vale
 		GameManager.Instance.AddDiamont();
@@ -575,9 +575,9 @@ public class MinecarScript : BaseMono {
 			_grounded = true;
 			GameManager.Instance.Data.Ropes++;
             if (GameManager.Instance.Data.Life == 1)
-                AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/balanca_cipo_1persona"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/balanca_cipo_1persona"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
             else
-                AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/balanca_cipo_2_3persona"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/balanca_cipo_2_3persona"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
 
         }
 		
@@ -606,7 +606,7 @@ public class MinecarScript : BaseMono {
         {
             if (explosivo)
             {
-                AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/keg_exploding"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/keg_exploding"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
 
                 //Se está usando o escudo não explode
                 if (!Controller.INDESTRUCTIBLE)
@@ -616,7 +616,7 @@ public class MinecarScript : BaseMono {
                 }
                 else
                 {
-                    AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                    AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
                 }
             }
             //Batendo em outras coisas
@@ -637,7 +637,7 @@ public class MinecarScript : BaseMono {
 
                 else
                 {
-                    AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+                    AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
                 }
             }
         }
@@ -707,7 +707,7 @@ public class MinecarScript : BaseMono {
 
 		if(col.transform.tag == "Rock"){
 			if(Controller.INDESTRUCTIBLE){	
-				AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+				AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
 				// The shield knocks the rock away. Returning here keeps it active, so it is not
 				// disabled below.
 				col.rigidbody.AddForce(new Vector2(-1,1)*1000);
@@ -735,9 +735,9 @@ public class MinecarScript : BaseMono {
 		// both read the new Life.
 		GameManager.Instance.Data.Life--;
         if (Controller.INDESTRUCTIBLE)
-            AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+            AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/shield_collision"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
         else
-		    AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+		    AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
 		// Life has already been decremented, so Life indexes the slot that just emptied. Going
 		// from 3 to 2 drops the miner from slot 2.
 		Instantiate (_fallingMiners [GameManager.Instance.Data.Life], _guys [GameManager.Instance.Data.Life].position, _guys [GameManager.Instance.Data.Life].rotation);
@@ -770,7 +770,7 @@ public class MinecarScript : BaseMono {
 		for (int i = 0; i < followElements.Length; i++) {
 			Destroy(followElements[i].gameObject);
 		}		
-		AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
+		AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1f, false, true, 0f);
 		ExplodeCar(exploded);	
 	}
 
@@ -896,7 +896,7 @@ public class MinecarScript : BaseMono {
         _frontWheel.rigidbody2D.gravityScale = 0;
 		_backWheel.rigidbody2D.gravityScale = 0;
 
-        AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/carrinho_pula"), AudioController.SoundType.SoundEffect2D, 1f);
+        AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/carrinho_pula"), AudioController.SoundType.SoundEffect2D, 1f);
 
 	}
 
@@ -909,7 +909,7 @@ public class MinecarScript : BaseMono {
 		_backWheel.rigidbody2D.velocity = Vector2.zero;
         _frontWheel.rigidbody2D.gravityScale = 0;
 		_backWheel.rigidbody2D.gravityScale = 0;
-		AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/carrinho_pula"), AudioController.SoundType.SoundEffect2D, 0.6f);
+		AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/carrinho_pula"), AudioController.SoundType.SoundEffect2D, 0.6f);
 	}
 
 	void ExplodeCar(bool explosion){
@@ -970,7 +970,7 @@ public class MinecarScript : BaseMono {
 
 		Instantiate (Resources.Load ("Prefabs/FumacaGP"), T.position, Quaternion.identity);
 
-        AudioController.Instance.Play((AudioClip)Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1);
+        AudioController.Instance.Play(Resources.Load<AudioClip>("Sounds/hit_obstaculo"), AudioController.SoundType.SoundEffect2D, 1);
 
 		gameObject.AddComponent<DestroyAfter>().LifeTime = 3;
 		Destroy(transform.FindChild("PivoCarrinho").gameObject);
