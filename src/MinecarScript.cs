@@ -280,7 +280,7 @@ public class MinecarScript : BaseMono {
 		}
 
 		//Analyndo a queda pra fazer particula
-        if ((int)Controller.SelectedCart() == 0)
+        if (Controller.SelectedCart() == Controller.Carts.mine)
         {
             // The mine cart counts any downward speed as falling. The others need more than 5
             // units per second down, after rounding.
