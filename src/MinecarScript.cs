@@ -963,9 +963,9 @@ public class MinecarScript : BaseMono {
 		ExplodeUpAux (_backWheel.gameObject.AddComponent<ExplodeThis>());
 		ExplodeUpAux (_frontWheel.gameObject.AddComponent<ExplodeThis>());
 
-		Transform miner = transform.FindChild ("PivoCarrinho/Cart/Mina");
-		if (miner) {
-			miner.parent = null;
+		Transform mineCart = transform.FindChild ("PivoCarrinho/Cart/Mina");
+		if (mineCart) {
+			mineCart.parent = null;
 		}
 
 		Instantiate (Resources.Load ("Prefabs/FumacaGP"), T.position, Quaternion.identity);
