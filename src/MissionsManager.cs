@@ -40,20 +40,20 @@ public class MissionsManager
     /// </summary>
     public List<Mission> GetNewMissions()
     {
-        List<Mission> m_ret = new List<Mission>();
+        List<Mission> picked = new List<Mission>();
         for (int i = 1; i < Controller.Instance.MISSIONS_LEVELS; i++)
         {
             for (int j = 0; j < m_missions.Count; j++)
             {
                 Debug.LogWarning("id" + j + " Mission completed level " + m_missions[j].ToString());
-                if (!m_missions[j].CompletedByLevel[i] && !m_ret.Contains(m_missions[j]))
+                if (!m_missions[j].CompletedByLevel[i] && !picked.Contains(m_missions[j]))
                 {
                     m_missions[j].IsCurrent = true;
-                    m_ret.Add(m_missions[j]);
+                    picked.Add(m_missions[j]);
 
-                    if (m_ret.Count == Controller.Instance.NUM_MISSIONS_IN_PROGRESS)
+                    if (picked.Count == Controller.Instance.NUM_MISSIONS_IN_PROGRESS)
                     {
-                        return m_ret;
+                        return picked;
                     }
                 }
             }
@@ -63,14 +63,14 @@ public class MissionsManager
         // flags match the result.
         for (int j = 0; j < m_missions.Count; j++)
         {
-            if (m_missions[j].IsCurrent && !m_ret.Contains(m_missions[j]))
+            if (m_missions[j].IsCurrent && !picked.Contains(m_missions[j]))
             {
                 m_missions[j].IsCurrent = false;
                 Controller.Instance.SaveMission(m_missions[j]);
             }
         }
 
-        return m_ret;
+        return picked;
     }
 
     /// <summary>
