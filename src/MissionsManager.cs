@@ -171,14 +171,14 @@ public class MissionsManager
     /// </summary>
     public void UpdateMissionData(Mission m)
     {
-        var v = m_missions.FirstOrDefault(x => x.ID == m.ID);
-        if (v == null) return;
-        v.IsCurrent = m.IsCurrent;
-        v.Level = m.Level;
-        v.Data = m.Data;
-        for (int i = 1; i < v.Level; i++)
+        var stored = m_missions.FirstOrDefault(x => x.ID == m.ID);
+        if (stored == null) return;
+        stored.IsCurrent = m.IsCurrent;
+        stored.Level = m.Level;
+        stored.Data = m.Data;
+        for (int i = 1; i < stored.Level; i++)
         {
-            v.CompletedByLevel[i] = true;
+            stored.CompletedByLevel[i] = true;
         }
     }
 
