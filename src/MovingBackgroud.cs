@@ -14,11 +14,11 @@ public class MovingBackgroud : BaseMono {
 	void FixedUpdate () {
 		// Scroll step scales with game speed; at INITIAL_SPEED each part moves 0.01 units per
 		// physics step.
-		var c = Controller.SPEED / Controller.INITIAL_SPEED;
-		c *= 0.01f;
+		var step = Controller.SPEED / Controller.INITIAL_SPEED;
+		step *= 0.01f;
 	
 		for(int i = 0; i < Parts.Length; i++){
-			Parts[i].position += Vector3.right * -c;
+			Parts[i].position += Vector3.right * -step;
 		}
 
 		// Once the second part passes the first part's start, the first part is rotated to the
