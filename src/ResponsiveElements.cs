@@ -12,7 +12,7 @@ public class ResponsiveElements : MonoBehaviour {
 		// it is.
 		for(int i = 1;i<Objects.Length;i++)
 		{
-			var item = Objects[i] as Renderer;
+			var item = Objects[i];
 			
 			item.transform.position = new Vector3(Objects[i-1].bounds.min.x-item.bounds.size.x/2-Offset
 			                                      ,item.transform.position.y,item.transform.position.z);

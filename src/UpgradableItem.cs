@@ -144,7 +144,7 @@ public class UpgradableItem : MonoBehaviour
                 // Frame follows the share already paid. Example: Values 100, remaining 25 and 10
                 // frames give 0.75 of 9 = 6.75, which truncates to frame 6.
                 _progress.Index = (int) Mathf.Lerp(0, _progress.NumberOfFrames-1, (Values[_upgradeIndex] - _valueRemaining) / (float)Values[_upgradeIndex]);
-                ((SpriteRenderer) _progress.GetComponent<SpriteRenderer>()).enabled = true;
+                _progress.GetComponent<SpriteRenderer>().enabled = true;
             }
             _price.text = _upgradeCost.ToString();
         }
