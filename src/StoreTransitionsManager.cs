@@ -228,11 +228,11 @@ public class StoreTransitionsManager : MonoBehaviour {
 		
 		jewelStoreTweener.PlayReverse();
 		
-		jewelStoreTweener.AddOnFinished( new EventDelegate.Callback( teste ) );
+		jewelStoreTweener.AddOnFinished( new EventDelegate.Callback( ReverseJewelStoreComplete ) );
 		
 	}
 
-	void teste()
+	void ReverseJewelStoreComplete()
 	{
 		jewelStoreTweener.ClearEvents();
 		carsStoreTweener.ClearEvents();
