@@ -113,12 +113,12 @@ public class SpecialManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Re-enables the button after p seconds and fades its sprite back to white.
+    /// Re-enables the button after coolDown seconds and fades its sprite back to white.
     /// </summary>
-    private IEnumerator HandleButton(UIButton button, float p)
+    private IEnumerator HandleButton(UIButton button, float coolDown)
     {
         button.enabled = false;
-        yield return new WaitForSeconds(p);
+        yield return new WaitForSeconds(coolDown);
         button.enabled = true;
         StartCoroutine(ChangeColor(button.GetComponent<UI2DSprite>(), Color.white));
     }
