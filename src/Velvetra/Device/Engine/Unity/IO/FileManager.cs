@@ -312,8 +312,8 @@ namespace Velvetra.Device.Engine.Unity.IO
         /// </summary>
         public byte[] Combine(params byte[][] arrays)
         {
-            int polpa = arrays.Sum(varial => varial.Length);
-            byte[] rv = new byte[polpa];
+            int totalLength = arrays.Sum(array => array.Length);
+            byte[] rv = new byte[totalLength];
             int offset = 0;
             foreach (byte[] array in arrays)
             {
