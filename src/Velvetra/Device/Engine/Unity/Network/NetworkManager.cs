@@ -453,9 +453,9 @@ namespace Velvetra.Device.Engine.Unity.Network
 
             if (File.Exists(fullPath))
             {
-                byte[] _cache = File.ReadAllBytes(fullPath);
+                byte[] cachedBytes = File.ReadAllBytes(fullPath);
                 AssetBundleCreateRequest request = new AssetBundleCreateRequest();
-                request = AssetBundle.CreateFromMemory(_cache);
+                request = AssetBundle.CreateFromMemory(cachedBytes);
 
                 while (!request.isDone)
                 {
