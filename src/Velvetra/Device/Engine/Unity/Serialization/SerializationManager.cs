@@ -40,8 +40,7 @@ namespace Velvetra.Device.Engine.Unity.Serialization
 				var jsonString = new StringBuilder ();
 				var jsonWriter = new JsonWriter (jsonString, jsonWriterSettings);
 				jsonWriter.Write (dictionary);
-				var stringReturn = jsonString.ToString ();
-				return stringReturn;
+				return jsonString.ToString ();
 			}
 			catch (Exception e)
 			{
