@@ -31,14 +31,13 @@ namespace Velvetra.Game.CaveCoasterScore
 		private string ReadLocalScore(Stream fileStream)
 		{
 			string scoreContent = string.Empty;
-			Stream strLocalScore = fileStream;
-			if (strLocalScore != null)
+			if (fileStream != null)
 			{
 				// The buffer is sized from Length, so the stream must be seekable. The position is
 				// rewound before the single read.
-				byte[] Fbytes = new byte[strLocalScore.Length];
-				strLocalScore.Position = 0;
-				strLocalScore.Read(Fbytes, 0, Fbytes.Length);
+				byte[] Fbytes = new byte[fileStream.Length];
+				fileStream.Position = 0;
+				fileStream.Read(Fbytes, 0, Fbytes.Length);
 				scoreContent = Encoding.UTF8.GetString(Fbytes, 0, Fbytes.Length);
 			}
 			scoreContent = ManagerHelper.Cryptography.DecryptString(scoreContent);
