@@ -334,8 +334,7 @@ namespace Velvetra.Device.Engine.Unity.IO
 
             try
             {
-                string zipFile = filePath;
-                zipStream = new ZipInputStream(File.OpenRead(zipFile));
+                zipStream = new ZipInputStream(File.OpenRead(filePath));
                 ZipEntry zipEntry;
 
                 while ((zipEntry = zipStream.GetNextEntry()) != null)
