@@ -40,7 +40,7 @@ namespace Velvetra.Device.Engine.Unity.IO
 
 	    private bool _usesAppFolder;
 
-        private int DeviceTypeCode = 4; 
+        private int DeviceTypeCode = (int)DeviceType.UnityWeb; 
         #endregion
 
         /// <summary>
