@@ -123,8 +123,7 @@ namespace Velvetra.Device.Engine.Services
             // A null Message becomes an empty string, so subscribers never see null here.
             string message = deserializedValue["Message"] == null ? string.Empty : deserializedValue["Message"].ToString();
             preAuthTokenStatusArgs.Message = message;
-            IdReturnCode idReturnCode_ = idReturnCode;
-            switch (idReturnCode_)
+            switch (idReturnCode)
             {
                 // If success, register the information within the device
                 case IdReturnCode.RC_SUCCESS:

@@ -114,8 +114,7 @@ namespace Velvetra.Device.Engine.Services
 
             string message = deserializedValue["Message"] == null ? string.Empty : deserializedValue["Message"].ToString();
             preAuthTokenArgs.Message = message;    
-            IdReturnCode idReturnCode_ = idReturnCode;
-            switch (idReturnCode_)
+            switch (idReturnCode)
             {
                 // Success is reported only after the token fields below are filled in; any other
                 // code is reported once, with its message only.
