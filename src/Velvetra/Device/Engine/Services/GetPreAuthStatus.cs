@@ -178,10 +178,8 @@ namespace Velvetra.Device.Engine.Services
         /// Builds account details from the VelvetraIdInfo object; a missing or null value becomes
         /// an empty string.
         /// </summary>
-        private VelvetraIDInfo ParseVelvetraIdInfo(string velvetraIDKey, Dictionary<string, object> deserializedValue)
+        private VelvetraIDInfo ParseVelvetraIdInfo(string velvetraIDKey, Dictionary<string, object> item)
         {
-            Dictionary<string, object> item = deserializedValue;
-
             // Email
             string email = !item.ContainsKey("Email") || item["Email"] == null ? string.Empty : item["Email"].ToString();
 
