@@ -175,9 +175,7 @@ namespace Velvetra.Device.Engine.Services
                 {
                     try
                     {
-                        object deserializedValue = _serializationManager.JsonDeserialize(e.Value);
-
-                        Dictionary<string, object> rc = (Dictionary<string, object>)deserializedValue;
+                        Dictionary<string, object> rc = (Dictionary<string, object>)_serializationManager.JsonDeserialize(e.Value);
 
                         // AdReturnCode
                         int adReturnCode = Convert.ToInt32(rc["AdReturnCode"]);
