@@ -175,32 +175,32 @@ namespace Velvetra.Device.Engine.Services
                 {
                     try
                     {
-                        Dictionary<string, object> rc = (Dictionary<string, object>)_serializationManager.JsonDeserialize(e.Value);
+                        Dictionary<string, object> json = (Dictionary<string, object>)_serializationManager.JsonDeserialize(e.Value);
 
                         // AdReturnCode
-                        int adReturnCode = Convert.ToInt32(rc["AdReturnCode"]);
+                        int adReturnCode = Convert.ToInt32(json["AdReturnCode"]);
 
                         // Message
-                        string message = rc["Message"] == null ? string.Empty : rc["Message"].ToString();
+                        string message = json["Message"] == null ? string.Empty : json["Message"].ToString();
 
                         // A return code of 0 means an ad was returned, and only then are the ad
                         // fields read.
                         if (adReturnCode == 0)
                         {
                             // AdSource
-                            int adSource = Convert.ToInt32(rc["AdSource"]);
+                            int adSource = Convert.ToInt32(json["AdSource"]);
 
                             // PubId
-                            string pubId = rc["PubId"] == null ? string.Empty : rc["PubId"].ToString();
+                            string pubId = json["PubId"] == null ? string.Empty : json["PubId"].ToString();
 
                             // ImageUrl
-                            string imageUrl = rc["ImageUrl"] == null ? string.Empty : rc["ImageUrl"].ToString();
+                            string imageUrl = json["ImageUrl"] == null ? string.Empty : json["ImageUrl"].ToString();
 
                             // AdTargetType
-                            int adTargetType = Convert.ToInt32(rc["AdTargetType"]);
+                            int adTargetType = Convert.ToInt32(json["AdTargetType"]);
 
                             // TargetKey
-                            string targetKey = rc["TargetKey"] == null ? string.Empty : rc["TargetKey"].ToString();
+                            string targetKey = json["TargetKey"] == null ? string.Empty : json["TargetKey"].ToString();
 
                             _getAdCompleted(this, new RetrieveAdArgs
                             {
