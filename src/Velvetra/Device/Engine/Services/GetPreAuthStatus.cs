@@ -123,8 +123,7 @@ namespace Velvetra.Device.Engine.Services
             // A null Message becomes an empty string, so subscribers never see null here.
             string message = deserializedValue["Message"] == null ? string.Empty : deserializedValue["Message"].ToString();
             preAuthTokenStatusArgs.Message = message;
-            IdReturnCode idReturnCode_ = idReturnCode;
-            switch (idReturnCode_)
+            switch (idReturnCode)
             {
                 // If success, register the information within the device
                 case IdReturnCode.RC_SUCCESS:
@@ -179,10 +178,8 @@ namespace Velvetra.Device.Engine.Services
         /// Builds account details from the VelvetraIdInfo object; a missing or null value becomes
         /// an empty string.
         /// </summary>
-        private VelvetraIDInfo ParseVelvetraIdInfo(string velvetraIDKey, Dictionary<string, object> deserializedValue)
+        private VelvetraIDInfo ParseVelvetraIdInfo(string velvetraIDKey, Dictionary<string, object> item)
         {
-            Dictionary<string, object> item = deserializedValue;
-
             // Email
             string email = !item.ContainsKey("Email") || item["Email"] == null ? string.Empty : item["Email"].ToString();
 
